@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using SkaterXL.Multiplayer;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+public static class NetworkPlayerUtlity
+{
+    public static void GetViewedAndCamPlayer(IPlayer thisPlayer, IPlayer targetPlayer, out IPlayer viewedPlayer, out IPlayer camPlayer)
+    {
+        List<IPlayer> speectateChain;
+        GetViewedAndCamPlayer(thisPlayer, targetPlayer, out viewedPlayer, out camPlayer, out speectateChain);
+    }
+    
+    /// <summary>
+    /// Finds the players who's data will be used for a viewing player and the player
+    /// it is spectating.
+    /// </summary>
+    /// <param name="thisPlayer">The localplayer or replay main character</param>
+    /// <param name="targetPlayer">The player that thisPlayer is spectating or null if replay</param>
+    /// <param name="viewedPlayer">The player who's model and statistics shall be used as of now inclusive own character</param>
+    /// <param name="camPlayer">The player who's camera shall be used as of now inclusive own camera</param>
+    public static void GetViewedAndCamPlayer(IPlayer thisPlayer, IPlayer targetPlayer, out IPlayer viewedPlayer, out IPlayer camPlayer, out List<IPlayer> speectateChain)
+    {
+        // Always returns an empty chain, and both viewed and camera player are targetPlayer
+        // itself.
+        speectateChain = new List<IPlayer>();
+
+        IPlayer finalPlayer = targetPlayer;
+        camPlayer = finalPlayer;
+        viewedPlayer = finalPlayer;
+    }
+}
