@@ -103,6 +103,7 @@ public class MasterPrefabManager : MonoBehaviourSingleton<MasterPrefabManager>
 
 	private void Start()
 	{
+		ConsoleUserManager.OnConsoleUsersSignedOut += OnConsoleUsersSignedOut;
 		StartCoroutine(RemoveDebugUpdaterCoroutine());
 	}
 

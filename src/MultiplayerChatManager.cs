@@ -479,15 +479,15 @@ public class MultiplayerChatManager : MonoBehaviourPunCallbacks, IListViewDataSo
             {
                 if (i == chatBubbles.Count - 1)
                 {
-                    chatBubbles[0].endTime = Time.unscaledTime + (chatBubbles[0].endTime - Time.unscaledTime) * 0.125f;
+                    chatBubbles[i].endTime = Time.unscaledTime + (chatBubbles[i].endTime - Time.unscaledTime) * 0.125f;
                 }
                 else if (i == chatBubbles.Count - 2)
                 {
-                    chatBubbles[0].endTime = Time.unscaledTime + (chatBubbles[0].endTime - Time.unscaledTime) * 0.25f;
+                    chatBubbles[i].endTime = Time.unscaledTime + (chatBubbles[i].endTime - Time.unscaledTime) * 0.25f;
                 }
                 else
                 {
-                    chatBubbles[0].endTime = Time.unscaledTime;
+                    chatBubbles[i].endTime = Time.unscaledTime;
                 }
             }
 

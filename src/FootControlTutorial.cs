@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FootControlTutorial : MonoBehaviour
+{
+	public TutorialControllerUI tutorialControllerUI;
+}

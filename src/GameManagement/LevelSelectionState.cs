@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class LevelSelectionState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.LevelSelectionObject;
+	}
+}

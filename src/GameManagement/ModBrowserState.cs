@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class ModBrowserState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.ModBrowserObject;
+	}
+}

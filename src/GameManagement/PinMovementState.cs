@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class PinMovementState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.PinObject;
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class PlayState : GameState
+	{
+		public override bool ClearNavStackOnEnter => true;
+		public override bool IsGameplay() => true;
+		public override bool AllowChat() => true;
+		public override bool ShouldRecordReplay() => true;
+
+		public override void OnEnter(GameState lastState)
+		{
+			Time.timeScale = 1f;
+			StateMachine.SemiTransparentLayer.SetActive(false);
+			StateMachine.PlayObject.SetActive(true);
+			PlayerController.Instance.EnableGameplay();
+		}
+
+		public override void OnExit(GameState nextState)
+		{
+			PlayerController.Instance.DisableGameplay();
+		}
+
+		public override void OnUpdate()
+		{
+			if (PlayerController.Instance.inputController.player.GetButtonDown(RewiredConsts.Action.Start))
+			{
+				RequestTransitionTo(typeof(PauseState));
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class SettingsState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.SettingsObject;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class TutorialMenuState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.TutorialMenuObject;
+	}
+}

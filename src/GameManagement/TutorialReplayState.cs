@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class TutorialReplayState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.TutorialFlowObject;
+
+		public override void OnEnter(GameState lastState)
+		{
+			StateMachine.StartLoading();
+			LevelManager.Instance.LoadSceneAdditive(StateMachine.TutorialReplayScene, () =>
+			{
+				base.OnEnter(lastState);
+				StateMachine.StopLoading();
+			});
+		}
+
+		public override void OnExit(GameState nextState)
+		{
+			base.OnExit(nextState);
+			LevelManager.Instance.UnloadAdditiveScene(true);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameManagement
+{
+	public class WebLinksMenuState : MenuGameState
+	{
+		protected override GameObject StateObject => StateMachine.WeblinksMenu;
+	}
+}

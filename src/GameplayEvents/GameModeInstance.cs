@@ -1,0 +1,7 @@
+namespace GameplayEvents
+{
+	public class GameModeInstance
+	{
+		public static GameModeInstance Current;
+	}
+}

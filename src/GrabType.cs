@@ -1,0 +1,10 @@
+public enum GrabType
+{
+	None,
+	Indy,
+	Melon,
+	Mute,
+	Nose,
+	Stalefish,
+	Tail
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IPlayerColorGraphic
+{
+	void SetColor(Color color);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IPlayerNameGraphic
+{
+	GameObject gameObject { get; }
+	void SetName(string name);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace LedgeAssist
+{
+	public class LedgeAssistController : MonoBehaviour
+	{
+	}
+}

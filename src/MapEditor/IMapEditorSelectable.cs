@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MapEditor
+{
+    public interface IMapEditorSelectable
+    {
+        Vector3 position { get; }
+    }
+}

@@ -1,0 +1,7 @@
+using TMPro;
+using UnityEngine.UI;
+
+public class MenuSlider : Slider
+{
+	public TMP_Text label;
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	protected static T m_Instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (m_Instance == null)
+			{
+				m_Instance = FindObjectOfType<T>();
+			}
+			return m_Instance;
+		}
+	}
+
+	protected virtual void Awake()
+	{
+		m_Instance = this as T;
+	}
+}

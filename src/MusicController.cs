@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class MusicController : MonoBehaviourSingleton<MusicController>
+{
+	public AudioSource gameMusicSource;
+
+	public static bool StartedMusic { get; private set; }
+
+	protected override void Awake()
+	{
+		base.Awake();
+		StartedMusic = false;
+	}
+
+	public void PlayGameMusic()
+	{
+		StartedMusic = true;
+		gameMusicSource.Play();
+		Debug.Log("Playing game music");
+	}
+}

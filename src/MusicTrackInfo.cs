@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class MusicTrackInfo
+{
+	public string artistName;
+	public string trackName;
+}

@@ -1,0 +1,9 @@
+public enum NetworkPlayerStateEnum
+{
+	None,
+	GamePlay,
+	MapEditor,
+	PinMover,
+	Replay,
+	Spectate
+}

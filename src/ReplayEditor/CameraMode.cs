@@ -1,0 +1,11 @@
+namespace ReplayEditor
+{
+    public enum CameraMode
+    {
+        Free,
+        Orbit,
+        Tripod,
+        CMOrbit,
+        CMTripod
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ReplayEditor
+{
+    public class ReplayCameraController : MonoBehaviour
+    {
+        public Transform OrbitCenter;
+    }
+}

@@ -1,0 +1,8 @@
+namespace ReplayEditor
+{
+    public class ReplayEditorController : MonoBehaviourSingleton<ReplayEditorController>
+    {
+        public ReplayPlaybackController playbackController;
+        public ReplayCameraController cameraController;
+    }
+}

@@ -1,0 +1,8 @@
+namespace ReplayEditor
+{
+    public class ReplayFileInfo
+    {
+        public string filePath;
+        public long byteSize;
+    }
+}

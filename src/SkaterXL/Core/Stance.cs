@@ -1,0 +1,8 @@
+namespace SkaterXL.Core
+{
+	public enum Stance
+	{
+		Regular,
+		Goofy
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SkaterXL.Data
+{
+	[Serializable]
+	public struct ControllerStateHalf
+	{
+	}
+}

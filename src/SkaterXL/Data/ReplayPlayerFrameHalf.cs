@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+namespace SkaterXL.Data
+{
+	// One recorded frame of a player: its transforms, kept at half precision when written.
+	[Serializable]
+	public class ReplayPlayerFrameHalf
+	{
+		public float time;
+		public double serverTime;
+		public Vector3[] positions = new Vector3[0];
+		public Quaternion[] rotations = new Quaternion[0];
+	}
+}

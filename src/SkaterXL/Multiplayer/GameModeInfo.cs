@@ -1,0 +1,16 @@
+using System;
+
+namespace SkaterXL.Multiplayer
+{
+	public class GameModeInfo
+	{
+		public Type classType;
+		public string Name;
+
+		public GameModeInfo(Type classType, string name)
+		{
+			this.classType = classType;
+			Name = name;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace SkaterXL.Multiplayer
+{
+	public interface IPlayer
+	{
+	}
+}

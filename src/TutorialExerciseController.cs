@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TutorialExerciseController : MonoBehaviour
+{
+	public TutorialInfo currentTutorial;
+}

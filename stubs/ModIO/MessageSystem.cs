@@ -1,0 +1,39 @@
+// Stand-in for mod.io's UI message system: queued notices kept in memory (nothing is drawn).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ModIO.UI
+{
+    public class MessageDisplayData
+    {
+        public enum Type
+        {
+            Info = 0,
+            Success = 1,
+            Warning = 2,
+            Error = 3,
+            INFO = Info,
+            WARN = Warning
+        }
+
+        public Type type;
+        public string message;
+        public float displayDuration;
+    }
+
+    public static class MessageSystem
+    {
+        public static readonly List<MessageDisplayData> queue = new List<MessageDisplayData>();
+
+        public static void QueueMessage(MessageDisplayData.Type messageType, string message, float displayDuration = 0f)
+        {
+            queue.Add(new MessageDisplayData { type = messageType, message = message, displayDuration = displayDuration });
+            Debug.Log($"[Message] {messageType}: {message}");
+        }
+
+        public static void ResetStandIn()
+        {
+            queue.Clear();
+        }
+    }
+}

@@ -1,0 +1,178 @@
+// Stand-in for the Unity engine: GameObject and Component.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        internal bool m_activeSelf = true;
+        internal bool m_asset;
+        internal bool m_dontDestroyOnLoad;
+        internal bool m_dying;
+        internal string m_tag = "Untagged";
+        public int layer;
+        internal int m_sceneHandle = SceneManagement.SceneManager.handleForNewObjects;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name)
+        {
+            m_name_raw = name;
+            m_components.Add(new Transform { m_gameObject = this });
+            PlayerLoop.s_objects.Add(this);
+        }
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public Transform transform => (Transform)m_components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => m_activeSelf;
+        public bool activeInHierarchy { get { Transform p = transform.m_parent; return m_activeSelf && (p == null || p.gameObject.activeInHierarchy); } }
+        internal bool IsLive => !transform.root.gameObject.m_asset && !m_destroyed;
+        public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.m_dontDestroyOnLoad ? SceneManagement.SceneManager.dontDestroyOnLoadHandle : transform.root.gameObject.m_sceneHandle);
+        public string tag { get { return m_tag; } set { m_tag = value; } }
+        public bool CompareTag(string tag) => m_tag == tag;
+
+        public void SetActive(bool value)
+        {
+            if (m_activeSelf == value) return;
+            m_activeSelf = value;
+            PlayerLoop.RefreshTree(this);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+            Component c = AddRaw(type);
+            if (c is MonoBehaviour mb) PlayerLoop.Refresh(mb);
+            return c;
+        }
+
+        internal Component AddRaw(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                Transform old = transform;
+                if (old.GetType() == type) return old;
+                Transform t = (Transform)Activator.CreateInstance(type, true);
+                t.m_gameObject = this;
+                t.m_localPosition = old.m_localPosition; t.m_localRotation = old.m_localRotation; t.m_localScale = old.m_localScale;
+                t.m_parent = old.m_parent;
+                if (t.m_parent != null) t.m_parent.m_children[t.m_parent.m_children.IndexOf(old)] = t;
+                t.m_children.AddRange(old.m_children);
+                foreach (Transform ch in t.m_children) ch.m_parent = t;
+                old.m_destroyed = true;
+                m_components[0] = t;
+                return t;
+            }
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c.m_gameObject = this;
+            m_components.Add(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { foreach (Component c in m_components) if (c is T t) return t; return default(T); }
+        public Component GetComponent(Type type) { foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c; return null; }
+        public Component GetComponent(string type) { foreach (Component c in m_components) if (c.GetType().Name == type) return c; return null; }
+        public T[] GetComponents<T>() => m_components.OfType<T>().ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(m_components.OfType<T>()); }
+        public Component[] GetComponents(Type type) => m_components.Where(type.IsInstanceOfType).ToArray();
+
+        IEnumerable<GameObject> Descendants(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) yield break;
+            yield return this;
+            foreach (Transform ch in transform.m_children.ToArray())
+                foreach (GameObject g in ch.gameObject.Descendants(includeInactive)) yield return g;
+        }
+
+        IEnumerable<GameObject> Ancestors(bool includeInactive)
+        {
+            for (Transform t = transform; t != null; t = t.m_parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) yield return t.gameObject;
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => Descendants(includeInactive).SelectMany(g => g.m_components).OfType<T>().FirstOrDefault();
+        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+        public Component GetComponentInChildren(Type type, bool includeInactive) => Descendants(includeInactive).SelectMany(g => g.m_components).FirstOrDefault(type.IsInstanceOfType);
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Descendants(includeInactive).SelectMany(g => g.m_components).OfType<T>().ToArray();
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Descendants(includeInactive).SelectMany(g => g.m_components).Where(type.IsInstanceOfType).ToArray();
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => Ancestors(includeInactive).SelectMany(g => g.m_components).OfType<T>().FirstOrDefault();
+        public Component GetComponentInParent(Type type) => Ancestors(false).SelectMany(g => g.m_components).FirstOrDefault(type.IsInstanceOfType);
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string path = name.TrimStart('/');
+                int i = path.IndexOf('/');
+                string rootName = i < 0 ? path : path.Substring(0, i);
+                foreach (GameObject g in PlayerLoop.LiveObjects())
+                {
+                    if (g.transform.m_parent != null || g.m_name_raw != rootName) continue;
+                    Transform t = i < 0 ? g.transform : g.transform.Find(path.Substring(i + 1));
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            return PlayerLoop.LiveObjects().FirstOrDefault(g => g.m_name_raw == name && g.activeInHierarchy);
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => PlayerLoop.LiveObjects().FirstOrDefault(g => g.m_tag == tag && g.activeInHierarchy);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => PlayerLoop.LiveObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray();
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject g = new GameObject(type.ToString());
+            g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            g.AddComponent<MeshRenderer>();
+            if (type == PrimitiveType.Cube) g.AddComponent<BoxCollider>();
+            else if (type == PrimitiveType.Sphere) g.AddComponent<SphereCollider>();
+            else if (type == PrimitiveType.Plane || type == PrimitiveType.Quad) g.AddComponent<MeshCollider>();
+            else g.AddComponent<CapsuleCollider>();
+            return g;
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject m_gameObject;
+        public GameObject gameObject => m_gameObject;
+        public Transform transform => m_gameObject.transform;
+        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public bool CompareTag(string tag) => m_gameObject.CompareTag(tag);
+        public T GetComponent<T>() => m_gameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
+        public Component GetComponent(string type) => m_gameObject.GetComponent(type);
+        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
+        public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
+        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
+        public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
+        public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type);
+        public Component GetComponentInChildren(Type type, bool includeInactive) => m_gameObject.GetComponentInChildren(type, includeInactive);
+        public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
+        public void GetComponentsInChildren<T>(List<T> results) => m_gameObject.GetComponentsInChildren(results);
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInChildren(type, includeInactive);
+        public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive) => m_gameObject.GetComponentInParent<T>(includeInactive);
+        public Component GetComponentInParent(Type type) => m_gameObject.GetComponentInParent(type);
+    }
+}
