@@ -23,7 +23,7 @@ public class MultiplayerPlayerListMenu : MonoBehaviourPunCallbacks, IListViewDat
     public override void OnEnable()
     {
         base.OnEnable();
-        listView.UpdateList();
+        UpdateList();
         // Subscribed in OnEnable and removed in OnDisable so a hidden menu never reacts to
         // selections and the handler is never added twice.
         listView.OnItemSelectedEvent += ListView_OnItemSelectedEvent;

@@ -15,7 +15,7 @@ public class SaveManager : MonoBehaviourSingleton<SaveManager>
         await Task.Run(() => File.Delete(path));
     }
 
-    // Every saved edit is listed, whatever level it belongs to; the caller groups them by the level hash in
+    // Every saved edit is listed, the current level's first; the caller groups them by the level hash in
     // their names.
     public async Task<List<string>> GetMapEdits(string currentLevelHash)
     {
@@ -24,7 +24,8 @@ public class SaveManager : MonoBehaviourSingleton<SaveManager>
         {
             return new List<string>();
         }
-        return await Task.Run(() => Directory.GetFiles(folder).OrderBy(f => f).ToList());
+        string current = "MapEdit_" + currentLevelHash + "_";
+        return await Task.Run(() => Directory.GetFiles(folder).OrderBy(f => !Path.GetFileName(f).StartsWith(current)).ThenBy(f => f).ToList());
     }
 
     public async Task<byte[]> LoadMapEdit(string path)

@@ -18,6 +18,26 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
+		Joystick joystick = Boot();
+		foreach (string action in args)
+		{
+			var field = typeof(RewiredConsts.Action).GetField(action);
+			if (field == null)
+			{
+				Debug.LogWarning("Unknown controller action: " + action);
+				continue;
+			}
+			Debug.Log("Pressing " + action);
+			joystick.TapButton((int)field.GetRawConstantValue());
+			EngineHost.Frame(30);
+		}
+		EngineHost.Frame(300);
+		Report();
+	}
+
+	// Registers what the prefabs and assets hold, runs the start-up methods and the first 30 frames.
+	public static Joystick Boot()
+	{
 		var manager = EngineHost.CreatePrefab("Master Prefab Manager").AddComponent<MasterPrefabManager>();
 		manager.InputManagerPrefab = InputManager();
 		manager.ConsoleManagerPrefab = EngineHost.CreatePrefab("Console Manager");
@@ -37,20 +57,7 @@ public static class Program
 		EngineHost.RunStartupMethods(typeof(MasterPrefabManager).Assembly);
 		EngineHost.Frame(30);
 		Report();
-		foreach (string action in args)
-		{
-			var field = typeof(RewiredConsts.Action).GetField(action);
-			if (field == null)
-			{
-				Debug.LogWarning("Unknown controller action: " + action);
-				continue;
-			}
-			Debug.Log("Pressing " + action);
-			joystick.TapButton((int)field.GetRawConstantValue());
-			EngineHost.Frame(30);
-		}
-		EngineHost.Frame(300);
-		Report();
+		return joystick;
 	}
 
 	static void Report()
@@ -106,6 +113,8 @@ public static class Program
 		GameObject managers = Child(world, "Managers");
 		managers.AddComponent<SettingsManager>();
 		managers.AddComponent<LevelManager>();
+		managers.AddComponent<EventManager>();
+		managers.AddComponent<TrickManager>();
 		managers.AddComponent<ChallengeManager>().previewController = Child(managers, "Challenge Preview").transform;
 		managers.AddComponent<UISounds>().audioSource = managers.AddComponent<AudioSource>();
 		var tutorials = managers.AddComponent<TutorialManager>();
@@ -117,6 +126,13 @@ public static class Program
 		notifications.NotificationRenderer = Add<CanvasGroup>(notifications.gameObject, "Notification");
 		notifications.NotificationLabel = notifications.NotificationRenderer.gameObject.AddComponent<TextMeshProUGUI>();
 		notifications.NotificationLocalizer = notifications.NotificationRenderer.gameObject.AddComponent<I2.Loc.Localize>();
+		var popups = Add<PopupManager>(managers, "Popups");
+		popups.popup = Child(popups.gameObject, "Popup", false);
+		popups.headerText = Add<TextMeshProUGUI>(popups.popup, "Header");
+		popups.contentText = Add<TextMeshProUGUI>(popups.popup, "Content");
+		popups.closeText = Add<TextMeshProUGUI>(popups.popup, "Close");
+		popups.closeButtonOverlay = Child(popups.popup, "Countdown", false);
+		popups.countdownText = popups.closeButtonOverlay.AddComponent<TextMeshProUGUI>();
 
 		Player(world);
 		GameObject ui = Child(world, "UI");

@@ -11,7 +11,14 @@ namespace GameManagement
 			StateMachine.StartLoading();
 			LevelManager.Instance.LoadSceneAdditive(StateMachine.TutorialReplayScene, () =>
 			{
-				base.OnEnter(lastState);
+				if (IsCurrentState)
+				{
+					base.OnEnter(lastState);
+				}
+				else
+				{
+					LevelManager.Instance.UnloadAdditiveScene(true);
+				}
 				StateMachine.StopLoading();
 			});
 		}

@@ -27,15 +27,17 @@ namespace UnityEngine
     {
         internal readonly List<AnimatorControllerParameter> parameters = new List<AnimatorControllerParameter>();
         internal readonly List<string> layers = new List<string>();
+        internal readonly List<bool> ikPasses = new List<bool>();
 
         public void AddParameter(string name, AnimatorControllerParameterType type)
         {
             parameters.Add(new AnimatorControllerParameter { name = name, type = type });
         }
 
-        public void AddLayer(string name)
+        public void AddLayer(string name, bool ikPass = false)
         {
             layers.Add(name);
+            ikPasses.Add(ikPass);
         }
     }
 
@@ -143,6 +145,26 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => Set(id, value);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => m_States[layerIndex];
+
+        // The animation update's IK pass: each layer with the IK pass on sends OnAnimatorIK(layer) to the scripts beside the animator.
+        internal static void IKPass()
+        {
+            foreach (Animator a in FindObjectsOfType<Animator>())
+            {
+                for (int i = 0; a.isActiveAndEnabled && i < a.layerCount; i++)
+                {
+                    foreach (MonoBehaviour mb in a.m_Controller.ikPasses[i] ? a.GetComponents<MonoBehaviour>() : new MonoBehaviour[0])
+                    {
+                        System.Reflection.MethodInfo m = PlayerLoop.FindMethod(mb.GetType(), "OnAnimatorIK", 1);
+                        try
+                        {
+                            if (m != null && mb.isActiveAndEnabled) m.Invoke(mb, new object[] { i });
+                        }
+                        catch (System.Reflection.TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+                    }
+                }
+            }
+        }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {

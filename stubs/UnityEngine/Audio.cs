@@ -58,6 +58,19 @@ namespace UnityEngine
         {
             playedOneShots.Add(new KeyValuePair<AudioClip, float>(clip, volumeScale));
         }
+
+        // The mixer: once a frame each enabled source hands a stereo buffer (silence, nothing is played) to the scripts on its object.
+        internal static void MixFrame()
+        {
+            foreach (AudioSource source in FindObjectsOfType<AudioSource>())
+            {
+                foreach (MonoBehaviour mb in source.GetComponents<MonoBehaviour>())
+                {
+                    System.Reflection.MethodInfo m = PlayerLoop.FindMethod(mb.GetType(), "OnAudioFilterRead", 2);
+                    if (m != null && source.isActiveAndEnabled && mb.isActiveAndEnabled) m.Invoke(mb, new object[] { new float[2048], 2 });
+                }
+            }
+        }
     }
 
     public class AudioListener : Behaviour

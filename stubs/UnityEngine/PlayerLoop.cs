@@ -294,7 +294,9 @@ namespace UnityEngine
             RunInvokes();
             StepCoroutines(Phase.Update);
             RunStarts();
+            Animator.IKPass();
             SendUpdate("LateUpdate");
+            AudioSource.MixFrame();
             StepCoroutines(Phase.End);
             ProcessDestroys();
             Input.EndFrame();

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using GameManagement;
 using UnityEngine;
 using Xunit;
 
@@ -11,12 +13,22 @@ namespace Game.Tests
     {
         protected EngineTest()
         {
-            EngineHost.Reset();
+            Reset();
         }
 
         public void Dispose()
         {
+            Reset();
+        }
+
+        // The engine reloads the game's static state on each start; here it is cleared by hand.
+        static void Reset()
+        {
             EngineHost.Reset();
+            typeof(GameStateMachine).GetProperty(nameof(GameStateMachine.IsInitialized)).SetValue(null, false);
+            typeof(GameStateMachine).GetField(nameof(GameStateMachine.OnInitialized), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            SettingsManager.UGCRestriction = false;
+            SettingsManager.MPRestriction = false;
         }
 
         protected static T Add<T>(string name = null, GameObject parent = null) where T : Component
