@@ -13,9 +13,4 @@ public class PlayerStateMachine : FSMStateMachine
 	{
 		return Riding != null && Riding.rightFootOff;
 	}
-
-	public void OnBailedSM()
-	{
-		Riding?.OnBailed();
-	}
 }

@@ -120,11 +120,6 @@ public class TrickManager : MonoBehaviourSingleton<TrickManager>
 
 	public TrickLine currentLine = new TrickLine();
 
-	public void AddTrick(Trick trick)
-	{
-		currentCombo.Tricks.Add(trick);
-	}
-
 	// A landed combo extends the line; a bailed one ends it.
 	public void EndCombo(bool landed)
 	{

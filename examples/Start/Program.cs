@@ -33,6 +33,10 @@ public static class Program
 		}
 		EngineHost.Frame(300);
 		Report();
+		NotificationManager.Instance.ShowStanceNotification(SettingsManager.Instance.stance);
+		PopupManager.EnquePopup("Session", "All controller actions were pressed.", localize: false);
+		EngineHost.Frame(2);
+		Report();
 	}
 
 	// Registers what the prefabs and assets hold, runs the start-up methods and the first 30 frames.
@@ -64,6 +68,16 @@ public static class Program
 	{
 		string state = GameStateMachine.Instance != null ? GameStateMachine.Instance.CurrentState.GetType().Name : "none";
 		Debug.Log($"World spawned: {MasterPrefabManager.IsMasterPrefabInstantiated}, game state: {state}");
+		var popups = PopupManager.Instance;
+		if (popups != null && popups.popup.activeSelf)
+		{
+			Debug.Log($"Popup shown: {popups.headerText.text} - {popups.contentText.text}");
+		}
+		var notifications = NotificationManager.Instance;
+		if (notifications != null && notifications.NotificationRenderer.gameObject.activeInHierarchy)
+		{
+			Debug.Log($"Notification shown: {notifications.NotificationLabel.text}");
+		}
 	}
 
 	static AssetReferenceGameObject Asset(string key, GameObject prefab)

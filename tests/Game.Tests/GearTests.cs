@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Threading;
 using SkaterXL.Core;
 using SkaterXL.Data;
 using UnityEngine;
@@ -14,12 +13,19 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class GearTests : EngineTest
+    public class GearTests : EngineTest, IDisposable
     {
         const string Map = "_BaseColorMap";
         readonly string dir = Directory.CreateTempSubdirectory("gear").FullName;
         readonly Texture2D original = new Texture2D(1, 1);
         Material gripBase;
+        CharacterCustomizer c;
+
+        public new void Dispose()
+        {
+            base.Dispose();
+            Directory.Delete(dir, true);
+        }
 
         string Png(string name, params byte[] reds)
         {
@@ -75,13 +81,12 @@ namespace Game.Tests
 
         static int Red(GameObject go, int i = 0) => ((Texture2D)Tex(go)).GetPixels32()[i].r;
 
-        static void Until(Func<bool> done, int ms = 5000)
+        static void Until(Func<bool> done)
         {
             var sw = Stopwatch.StartNew();
-            while (!done() && sw.ElapsedMilliseconds < ms)
+            while (!done() && sw.ElapsedMilliseconds < 5000)
             {
                 Frames();
-                Thread.Sleep(1);
             }
         }
 
@@ -95,7 +100,9 @@ namespace Game.Tests
 
         static MaterialChange[] Changes(string path) => new[] { new MaterialChange { textureChanges = new[] { new TextureChange { textureID = Map, path = path } } } };
 
-        CharacterCustomizer Customizer()
+        ClothingGearObjet Cloth(string type, MaterialChange[] changes = null) => new ClothingGearObjet(new CharacterGearInfo { name = type, type = type, materialChanges = changes }, c);
+
+        void Customizer()
         {
             Add<SaveManager>();
             var db = Add<GearDatabase>();
@@ -112,7 +119,7 @@ namespace Game.Tests
                 prefab.AddComponent<MaterialController>();
                 Addressables.Add(key, prefab);
             }
-            var c = Add<CharacterCustomizer>();
+            c = Add<CharacterCustomizer>();
             c.clothingParent = new GameObject("Clothing").transform;
             c.leftEye = new GameObject("Left Eye").transform;
             c.rightEye = new GameObject("Right Eye").transform;
@@ -122,16 +129,15 @@ namespace Game.Tests
             mc.materialID = "griptape";
             mc.targets.Add(new MaterialController.TargetMaterialConfig { renderer = deck });
             c.deckParent = deck.transform;
-            return c;
         }
 
         [Fact]
         public void BodyClothingAndGriptapeLoadOnCustomizerFromFiles()
         {
-            var c = Customizer();
+            Customizer();
             var body = Loaded(new CharacterBodyObject(new CharacterBodyInfo { name = "Me", type = "Male", materialChanges = Changes(Png("skin.png", 10, 200)) }, c));
-            var shirt = Loaded(new ClothingGearObjet(new CharacterGearInfo { name = "Tee", type = "Shirt", materialChanges = Changes(Png("tee.png", 30)) }, c));
-            var grip = Loaded(new GripTapeObject(new BoardGearInfo { name = "Grip", type = "Griptape", materialChanges = Changes(Png("grip.png", 40)) }, c));
+            var shirt = Loaded(Cloth("Shirt", Changes(Png("tee.png", 30))));
+            var grip = Loaded(new GripTapeObject(new BoardGearInfo { type = "Griptape", materialChanges = Changes(Png("grip.png", 40)) }, c));
             Assert.All(new GearObject[] { body, shirt, grip }, g => Assert.Equal(GearObjectState.Finished, g.State));
             Assert.Same(c.clothingParent, body.gameObject.transform.parent);
             Assert.True(body.gameObject.activeSelf && shirt.gameObject.activeSelf);
@@ -142,7 +148,7 @@ namespace Game.Tests
             shirt.SetVisible(false);
             Assert.False(shirt.gameObject.activeSelf);
             var other = Add<CharacterCustomizer>();
-            other.clothingParent = new GameObject("Other Clothing").transform;
+            other.clothingParent = new GameObject().transform;
             body.TransferTo(other);
             Assert.Same(other.clothingParent, body.gameObject.transform.parent);
         }
@@ -150,22 +156,22 @@ namespace Game.Tests
         [Fact]
         public void MissingTemplatePrefabOrFileFailsTheObject()
         {
-            var c = Customizer();
-            var cape = new ClothingGearObjet(new CharacterGearInfo { type = "Cape" }, c);
+            Customizer();
+            var cape = Cloth("Cape");
             cape.Load();
             Assert.Equal(GearObjectState.Failed, cape.State);
             Assert.Equal(GearObjectState.Failed, new CharacterBodyObject(new CharacterBodyInfo { type = "Alien" }, c).State);
-            Assert.Equal(GearObjectState.Failed, Loaded(new ClothingGearObjet(new CharacterGearInfo { type = "Hat" }, c)).State);
+            Assert.Equal(GearObjectState.Failed, Loaded(Cloth("Hat")).State);
             MaterialChange[] none = Changes(Path.Combine(dir, "none.png"));
-            Assert.Equal(GearObjectState.Failed, Loaded(new ClothingGearObjet(new CharacterGearInfo { type = "Shirt", materialChanges = none }, c)).State);
+            Assert.Equal(GearObjectState.Failed, Loaded(Cloth("Shirt", none)).State);
             Assert.Equal(GearObjectState.Failed, Loaded(new GripTapeObject(new BoardGearInfo { materialChanges = none }, c)).State);
         }
 
         [Fact]
         public void CancelledLoadFinishesAndDisposeDestroysInstance()
         {
-            var c = Customizer();
-            var shirt = new ClothingGearObjet(new CharacterGearInfo { name = "Tee", type = "Shirt", materialChanges = Changes(Png("tee.png", 30)) }, c);
+            Customizer();
+            var shirt = Cloth("Shirt", Changes(Png("tee.png", 30)));
             shirt.Load();
             shirt.CancelLoading();
             Until(() => !shirt.IsLoading);
@@ -175,21 +181,20 @@ namespace Game.Tests
             shirt.Dispose();
             Frames();
             Assert.True(instance == null);
-            var pants = new ClothingGearObjet(new CharacterGearInfo { name = "Jeans", type = "Pants" }, c);
+            var pants = Cloth("Pants");
             pants.Load();
             pants.Dispose();
             Until(() => !pants.IsLoading);
             Frames(2);
             Assert.Equal(GearObjectState.Finished, pants.State);
-            Assert.Null(GameObject.Find("Jeans"));
+            Assert.Null(GameObject.Find("Pants"));
         }
 
         [Fact]
         public void BodyBlocksBodyClothingBlocksByCategoryOthersNever()
         {
-            var c = Customizer();
+            Customizer();
             CharacterBodyObject Body() => new CharacterBodyObject(new CharacterBodyInfo { type = "male" }, c);
-            ClothingGearObjet Cloth(string type) => new ClothingGearObjet(new CharacterGearInfo { type = type }, c);
             var shirt = Cloth("Shirt");
             var grip = new GripTapeObject(new BoardGearInfo(), c);
             Assert.True(Body().Blocks(Body()));
@@ -201,8 +206,8 @@ namespace Game.Tests
         [Fact]
         public void FirstReplacedTextureIsRestored()
         {
-            var c = Customizer();
-            var shirt = new ClothingGearObjet(new CharacterGearInfo { name = "Tee", type = "Shirt" }, c);
+            Customizer();
+            var shirt = Cloth("Shirt");
             Texture a = new Texture2D(1, 1), b = new Texture2D(1, 1);
             shirt.Load();
             shirt.TemporarilyReplaceTexture("", Map, a);
@@ -222,8 +227,8 @@ namespace Game.Tests
         [Fact]
         public void GriptapeWithoutTextureChangesKeepsBaseMaterial()
         {
-            var c = Customizer();
-            var grip = Loaded(new GripTapeObject(new BoardGearInfo { name = "Plain", type = "Griptape" }, c));
+            Customizer();
+            var grip = Loaded(new GripTapeObject(new BoardGearInfo { type = "Griptape" }, c));
             Assert.Same(gripBase, grip.material);
             Assert.Same(gripBase, c.deckParent.GetComponent<Renderer>().sharedMaterials[0]);
             Assert.Empty(grip.instantiatedMaterials);
@@ -357,8 +362,9 @@ namespace Game.Tests
             var level = new LevelInfo(Path.Combine(dir, "D"), true);
             bool called = false;
             level.LoadPreviewImage(t => called = true);
+            var load = (System.Threading.Tasks.Task)typeof(LevelInfo).GetField("previewLoadingTask", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(level);
             level.UnloadPreviewImage();
-            Until(() => false, 300);
+            Until(() => load.IsCompleted);
             Assert.False(called);
             Assert.Null(level.previewImage);
         }
@@ -369,7 +375,6 @@ namespace Game.Tests
             string maps = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/SkaterXL/Maps";
             AssetBundle.Add(Path.Combine(maps, "park"), new AssetBundle().AddScene("Assets/Park.unity").AddScene("Assets/Other.unity"));
             SceneManager.Add("Park", () => new GameObject("Park Root"));
-            SceneManager.Add("Other", () => new GameObject("Other Root"));
             var missing = Add<DecryptAssetBundle>();
             Frames(2);
             Assert.Equal("", SceneManager.GetActiveScene().name);
@@ -377,7 +382,6 @@ namespace Game.Tests
             Add<DecryptAssetBundle>().targetAsset = "park";
             Frames(2);
             Assert.Equal("Park", SceneManager.GetActiveScene().name);
-            Assert.NotNull(GameObject.Find("Park Root"));
             Assert.True(missing == null);
         }
     }

@@ -278,25 +278,20 @@ namespace Game.Tests
             Assert.Empty(Rows(info.listView));
         }
 
-        public class RaceMode : GameMode
-        {
-            public override Settings GetDefaultSettings() => new Settings { fields = { new Settings.SettingField<int>("Laps", 3) } };
-        }
-
         [Fact]
         public void GameModeMenuBuildsSettingsOfChosenMode()
         {
             var menu = Menus();
             var modes = menu.gameModeMenu;
             modes.gameObject.SetActive(true);
-            Assert.Equal(new[] { "RaceMode" }, Rows(modes.gameModeListView));
+            Assert.Equal(new[] { "Free Skate" }, Rows(modes.gameModeListView));
             Assert.Equal("Select a Game-Mode", modes.gameModeListView.HeaderView.label.text);
 
             Select(modes.gameModeListView, 0);
             (bool, bool, bool) Areas() => (modes.gameModeListArea.activeSelf, modes.settingFieldsArea.activeSelf, modes.StartGameButton.interactable);
             Assert.Equal((false, true, true), Areas());
-            Assert.Equal("Game Mode: RaceMode", modes.gameModeListView.HeaderView.label.text);
-            Assert.Equal(new[] { "Laps 3" }, modes.settingFieldsArea.GetComponentsInChildren<GameModeSettingsItem>().Select(i => i.nameText.text + " " + i.valueText.text));
+            Assert.Equal("Game Mode: Free Skate", modes.gameModeListView.HeaderView.label.text);
+            Assert.Equal(new[] { "Time Limit 10" }, modes.settingFieldsArea.GetComponentsInChildren<GameModeSettingsItem>().Select(i => i.nameText.text + " " + i.valueText.text));
 
             Cancel();
             Assert.Equal((true, false, false), Areas());

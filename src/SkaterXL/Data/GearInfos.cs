@@ -119,17 +119,12 @@ namespace SkaterXL.Data
 	[Serializable]
 	public class CharacterBody
 	{
-		public string id;
-		public string name;
-		public string path;
 	}
 
 	[Serializable]
 	public class CustomizedPlayerDataV2
 	{
 		public CharacterBodyInfo body;
-		public CharacterGearInfo[] clothingGear;
-		public BoardGearInfo[] boardGear;
 
 		public bool IsSkater(string bodyID)
 		{
