@@ -1,6 +1,5 @@
 public enum GrabType
 {
-	None,
 	Indy,
 	Melon,
 	Mute,

@@ -8,7 +8,6 @@ public class NetworkPlayerController : MonoBehaviourPun, IPlayer
 	public NetworkPlayerController SpectatedPlayer;
 	// Set when newcomers need the current transforms once; the sender clears it after sending.
 	public bool forceTransformUpdate;
-	private string username;
 
 	public event Action<NetworkPlayerStateEnum, NetworkPlayerStateEnum> OnStateChanged;
 
@@ -20,11 +19,7 @@ public class NetworkPlayerController : MonoBehaviourPun, IPlayer
 	public bool IsMasterClient => photonView.Owner.IsMasterClient;
 	public bool IsBlocked => ConsoleUserManager.Instance.BlockedUserIds.Contains(UserId);
 
-	public string Username
-	{
-		get => string.IsNullOrEmpty(username) ? NickName : username;
-		set => username = value;
-	}
+	public string Username => NickName;
 
 	public bool CanBeSpectated()
 	{

@@ -10,13 +10,10 @@ public class PlayerController : MonoBehaviourSingleton<PlayerController>
 		Powerslide,
 		Manual,
 		Setup,
-		Pop,
-		InAir,
 		Grabs,
 		Impact,
 		Grinding,
-		Bailed,
-		OffBoard
+		Bailed
 	}
 
 	public CurrentState currentStateEnum;

@@ -19,9 +19,4 @@ public class PlayerFrameInterpolator
 		}
 		frames.Insert(i, frame);
 	}
-
-	public void RemoveOlderThan(float time)
-	{
-		frames.RemoveAll(f => f.time < time);
-	}
 }

@@ -49,8 +49,7 @@ public class Respawn : MonoBehaviour
 {
 	public enum SpawnPointChangeMethod
 	{
-		Auto,
-		Manual
+		Auto
 	}
 
 	public Bail bail;

@@ -8,8 +8,8 @@ public class SettingsManager : MonoBehaviourSingleton<SettingsManager>
 	public bool DisplayMusicTitles = true;
 
 	public static bool UGCRestriction { get; set; }
-	public static string UGCRestrictionReason { get; set; } = "User generated content is restricted on this account.";
+	public static string UGCRestrictionReason { get; } = "User generated content is restricted on this account.";
 	public static bool MPRestriction { get; set; }
-	public static string MPRestrictionReason { get; set; } = "Multiplayer is restricted on this account.";
+	public static string MPRestrictionReason { get; } = "Multiplayer is restricted on this account.";
 	public static bool ShowUGC => !UGCRestriction;
 }

@@ -18,10 +18,7 @@ public class AirTrick : Trick
 
 	public enum ReleaseType
 	{
-		OnBoard,
-		LeftFootOff,
-		RightFootOff,
-		BothFeetOff
+		OnBoard
 	}
 
 	public bool HasPopped;
@@ -51,16 +48,6 @@ public class AirTrick : Trick
 
 public enum GrindType
 {
-	FiftyFifty,
-	FiveO,
-	Nosegrind,
-	Crooked,
-	Smith,
-	Feeble,
-	Boardslide,
-	Lipslide,
-	Noseslide,
-	Tailslide
 }
 
 public class GrindSegment

@@ -14,8 +14,7 @@ public static class EngineHost
         var methods = assemblies.SelectMany(Types).Where(t => !t.ContainsGenericParameters)
             .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             .Select(m => new { m, a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() })
-            .Where(x => x.a != null && x.m.GetParameters().Length == 0)
-            .OrderBy(x => Order(x.a.loadType)).ToList();
+            .Where(x => x.a != null && x.m.GetParameters().Length == 0).ToList();
         foreach (var x in methods)
         {
             try { x.m.Invoke(null, null); }
@@ -28,8 +27,6 @@ public static class EngineHost
         try { return a.GetTypes(); }
         catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
     }
-
-    static int Order(RuntimeInitializeLoadType t) => t == RuntimeInitializeLoadType.SubsystemRegistration ? 0 : t == RuntimeInitializeLoadType.AfterAssembliesLoaded ? 1 : t == RuntimeInitializeLoadType.BeforeSplashScreen ? 2 : t == RuntimeInitializeLoadType.BeforeSceneLoad ? 3 : 4;
 
     public static void Frame(int count = 1)
     {
@@ -57,7 +54,6 @@ public static class EngineHost
         Application.ResetStandIn();
         Resources.ResetStandIn();
         UnityEngine.Input.ResetStandIn();
-        UnityEngine.Random.ResetStandIn();
         UnityEngine.EventSystems.EventSystem.ResetStandIn();
         UnityEngine.UI.Selectable.ResetStandIn();
         UnityEngine.SceneManagement.SceneManager.ResetStandIn();

@@ -5,8 +5,7 @@ namespace FSMHelper
 {
 	public enum FSMStateType
 	{
-		Type_OR,
-		Type_AND
+		Type_OR
 	}
 
 	public abstract class BaseFSMState

@@ -5,7 +5,6 @@ namespace GameManagement
 	public class PlayState : GameState
 	{
 		public override bool ClearNavStackOnEnter => true;
-		public override bool IsGameplay() => true;
 		public override bool AllowChat() => true;
 		public override bool ShouldRecordReplay() => true;
 

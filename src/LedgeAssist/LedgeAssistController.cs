@@ -1,8 +1,3 @@
-using UnityEngine;
-
 namespace LedgeAssist
 {
-	public class LedgeAssistController : MonoBehaviour
-	{
-	}
 }

@@ -5,37 +5,23 @@ using UnityEngine.Events;
 
 namespace Cinemachine
 {
-    public interface ICinemachineCamera
-    {
-        string Name { get; }
-        int Priority { get; set; }
-        GameObject VirtualCameraGameObject { get; }
-    }
-
     public struct LensSettings
     {
-        public static LensSettings Default => new LensSettings { FieldOfView = 40f, NearClipPlane = 0.1f, FarClipPlane = 5000f };
+        public static LensSettings Default => new LensSettings { FieldOfView = 40f };
         public float FieldOfView;
-        public float NearClipPlane;
-        public float FarClipPlane;
     }
 
-    public abstract class CinemachineVirtualCameraBase : MonoBehaviour, ICinemachineCamera
+    public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
         internal static readonly List<CinemachineVirtualCameraBase> Active = new List<CinemachineVirtualCameraBase>();
 
         public int m_Priority = 10;
 
-        public string Name => name;
-        public GameObject VirtualCameraGameObject => this == null ? null : gameObject;
         public int Priority
         {
             get { return m_Priority; }
             set { m_Priority = value; }
         }
-
-        public abstract Transform Follow { get; set; }
-        public abstract Transform LookAt { get; set; }
 
         public virtual void ForceCameraPosition(Vector3 pos, Quaternion rot)
         {
@@ -63,20 +49,6 @@ namespace Cinemachine
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
         public LensSettings m_Lens = LensSettings.Default;
-        public Transform m_Follow;
-        public Transform m_LookAt;
-
-        public override Transform Follow
-        {
-            get { return m_Follow; }
-            set { m_Follow = value; }
-        }
-
-        public override Transform LookAt
-        {
-            get { return m_LookAt; }
-            set { m_LookAt = value; }
-        }
     }
 
     public class CinemachineBrain : MonoBehaviour
@@ -87,7 +59,7 @@ namespace Cinemachine
 
         public BrainEvent m_CameraCutEvent = new BrainEvent();
 
-        public ICinemachineCamera ActiveVirtualCamera { get; private set; }
+        public CinemachineVirtualCameraBase ActiveVirtualCamera { get; private set; }
         public Camera OutputCamera => GetComponent<Camera>();
 
         // The live camera is the enabled one with the highest priority (the latest enabled on a tie);

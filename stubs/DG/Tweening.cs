@@ -1,15 +1,7 @@
-// Stand-in for the DOTween package: its easing names.
+// Stand-in for the DOTween package: its namespace is imported, nothing in it is called.
 namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset,
-        Linear,
-        InSine,
-        OutSine,
-        InOutSine,
-        InQuad,
-        OutQuad,
-        InOutQuad
     }
 }

@@ -11,7 +11,7 @@ namespace EPOOutline
 
     public class OutlineTarget
     {
-        public OutlineTarget(Renderer renderer, int submesh = 0)
+        public OutlineTarget(Renderer renderer, int submesh)
         {
             this.renderer = renderer;
             SubmeshIndex = submesh;
@@ -35,7 +35,6 @@ namespace EPOOutline
             return true;
         }
 
-        public void RemoveTarget(OutlineTarget target) => OutlineTargets.Remove(target);
         public void RemoveAll() => OutlineTargets.Clear();
 
         public void RemoveTargetsChildOf(GameObject parent)

@@ -9,14 +9,15 @@ namespace I2.Loc
     {
         private static readonly Dictionary<string, string> s_Terms = new Dictionary<string, string>();
 
-        public static void Add(string term, string translation)
-        {
-            s_Terms[term] = translation;
-        }
-
         public static void ResetStandIn()
         {
             s_Terms.Clear();
+        }
+
+        // Stand-in (host/tests): fills the term table.
+        public static void Add(string term, string translation)
+        {
+            s_Terms[term] = translation;
         }
 
         public static bool TryGetTranslation(string Term, out string Translation)
@@ -35,11 +36,7 @@ namespace I2.Loc
     {
         public string mTerm = string.Empty;
 
-        public string Term
-        {
-            get => mTerm;
-            set => SetTerm(value);
-        }
+        public string Term => mTerm;
 
         private void OnEnable()
         {

@@ -19,15 +19,12 @@ namespace Malee
 
     public class ReorderableAttribute : PropertyAttribute
     {
-        public string elementNameProperty;
-
         public ReorderableAttribute()
         {
         }
 
         public ReorderableAttribute(string elementNameProperty)
         {
-            this.elementNameProperty = elementNameProperty;
         }
     }
 }

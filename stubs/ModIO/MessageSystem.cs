@@ -9,16 +9,13 @@ namespace ModIO.UI
         public enum Type
         {
             Info = 0,
-            Success = 1,
             Warning = 2,
             Error = 3,
             INFO = Info,
             WARN = Warning
         }
 
-        public Type type;
         public string message;
-        public float displayDuration;
     }
 
     public static class MessageSystem
@@ -27,7 +24,7 @@ namespace ModIO.UI
 
         public static void QueueMessage(MessageDisplayData.Type messageType, string message, float displayDuration = 0f)
         {
-            queue.Add(new MessageDisplayData { type = messageType, message = message, displayDuration = displayDuration });
+            queue.Add(new MessageDisplayData { message = message });
             Debug.Log($"[Message] {messageType}: {message}");
         }
 

@@ -61,9 +61,4 @@ public static class AwaitExtensions
     {
         return new Numba.Awaiting.Engine.YieldAwaiter(() => !instruction.keepWaiting);
     }
-
-    public static Numba.Awaiting.Engine.YieldAwaiter GetAwaiter(this AsyncOperation operation)
-    {
-        return new Numba.Awaiting.Engine.YieldAwaiter(() => operation.isDone);
-    }
 }

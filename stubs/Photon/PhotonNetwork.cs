@@ -1,7 +1,6 @@
 // Stand-in for Photon PUN: PhotonNetwork as one local in-process room on this machine (no server, no network).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using ExitGames.Client.Photon;
 using Photon.Realtime;
@@ -19,21 +18,10 @@ namespace Photon.Pun
         public static Player LocalPlayer => localPlayer ?? (localPlayer = new Player(-1, "", "local"));
         public static Room CurrentRoom { get; private set; }
         public static bool InRoom => CurrentRoom != null;
-        public static bool IsConnected => true;
         public static bool IsMasterClient => InRoom && CurrentRoom.MasterClientId == LocalPlayer.ActorNumber;
         public static Player MasterClient => InRoom ? CurrentRoom.GetPlayer(CurrentRoom.MasterClientId) : null;
-        public static Player[] PlayerList => InRoom ? CurrentRoom.Players.OrderBy(kv => kv.Key).Select(kv => kv.Value).ToArray() : new Player[0];
-        public static Player[] PlayerListOthers => PlayerList.Where(p => p != LocalPlayer).ToArray();
         public static int ServerTimestamp => (int)Math.Round(UnityEngine.Time.unscaledTime * 1000.0);
         public static double Time => (uint)ServerTimestamp / 1000.0;
-
-        public static string NickName
-        {
-            get { return LocalPlayer.NickName; }
-            set { LocalPlayer.NickName = value; }
-        }
-
-        public static int GetPing() => 0;
 
         public static void AddCallbackTarget(object target)
         {
@@ -70,27 +58,18 @@ namespace Photon.Pun
         }
 
         // Stand-in (host/tests): an event raised by another player of the room (or by the server with actor 0), delivered at once.
-        public static void RaiseEventAs(int senderActorNumber, byte eventCode, object eventContent, RaiseEventOptions raiseEventOptions = null)
+        public static void RaiseEventAs(int senderActorNumber, byte eventCode, object eventContent, RaiseEventOptions raiseEventOptions)
         {
             Deliver(senderActorNumber, eventCode, eventContent, raiseEventOptions);
         }
 
         private static void Deliver(int sender, byte code, object content, RaiseEventOptions options)
         {
-            options = options ?? RaiseEventOptions.Default;
             int local = LocalPlayer.ActorNumber;
             bool toLocal;
-            if (options.TargetActors != null)
-            {
-                toLocal = options.TargetActors.Contains(local);
-            }
-            else if (options.Receivers == ReceiverGroup.All)
+            if (options.Receivers == ReceiverGroup.All)
             {
                 toLocal = true;
-            }
-            else if (options.Receivers == ReceiverGroup.MasterClient)
-            {
-                toLocal = IsMasterClient;
             }
             else
             {
@@ -120,48 +99,31 @@ namespace Photon.Pun
             room.Players[1] = LocalPlayer;
             room.MasterClientId = 1;
             CurrentRoom = room;
-            Dispatch<IMatchmakingCallbacks>(c => c.OnCreatedRoom());
             Dispatch<IMatchmakingCallbacks>(c => c.OnJoinedRoom());
             return room;
         }
 
         // Stand-in (host/tests): another player joins the local room.
-        public static Player AddRemotePlayer(string nickName, string userId = null)
+        public static Player AddRemotePlayer(string nickName)
         {
             int actor = ++lastActorNumber;
-            var player = new Player(actor, nickName, userId ?? "user" + actor);
+            var player = new Player(actor, nickName, "user" + actor);
             CurrentRoom.Players[actor] = player;
             Dispatch<IInRoomCallbacks>(c => c.OnPlayerEnteredRoom(player));
             return player;
         }
 
-        // Stand-in (host/tests): another player leaves; its networked objects go, and the master passes on if it was master.
+        // Stand-in (host/tests): another player leaves; its networked objects go with it.
         public static void RemoveRemotePlayer(Player player)
         {
-            if (!InRoom || !CurrentRoom.Players.Remove(player.ActorNumber))
+            if (InRoom && CurrentRoom.Players.Remove(player.ActorNumber))
             {
-                return;
-            }
-            DestroyViews(v => v.OwnerActorNr == player.ActorNumber);
-            Dispatch<IInRoomCallbacks>(c => c.OnPlayerLeftRoom(player));
-            if (CurrentRoom.MasterClientId == player.ActorNumber && CurrentRoom.Players.Count > 0)
-            {
-                SetMasterClient(CurrentRoom.GetPlayer(CurrentRoom.Players.Keys.Min()));
+                DestroyViews(v => v.OwnerActorNr == player.ActorNumber);
+                Dispatch<IInRoomCallbacks>(c => c.OnPlayerLeftRoom(player));
             }
         }
 
-        public static bool SetMasterClient(Player masterClientPlayer)
-        {
-            if (!InRoom || CurrentRoom.GetPlayer(masterClientPlayer.ActorNumber) == null)
-            {
-                return false;
-            }
-            CurrentRoom.MasterClientId = masterClientPlayer.ActorNumber;
-            Dispatch<IInRoomCallbacks>(c => c.OnMasterClientSwitched(masterClientPlayer));
-            return true;
-        }
-
-        public static bool LeaveRoom(bool becomeInactive = true)
+        public static bool LeaveRoom()
         {
             if (!InRoom)
             {
@@ -174,12 +136,6 @@ namespace Photon.Pun
             return true;
         }
 
-        public static void Disconnect()
-        {
-            LeaveRoom();
-            Dispatch<IConnectionCallbacks>(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
-        }
-
         public static Task<GameObject> Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null)
         {
             if (!InRoom)
@@ -187,12 +143,12 @@ namespace Photon.Pun
                 Debug.LogError($"PhotonNetwork.Instantiate of '{prefabName}' failed: not in a room");
                 return Task.FromResult<GameObject>(null);
             }
-            return Task.FromResult(InstantiateAs(LocalPlayer, prefabName, position, rotation, data));
+            return Task.FromResult(InstantiateAs(LocalPlayer, prefabName, position, rotation));
         }
 
         // Stand-in (host/tests): a networked object owned by the given player (e.g. a remote player's avatar).
         // The prefab comes from Resources; its PhotonViews get ids and owner before Awake/OnEnable run.
-        public static GameObject InstantiateAs(Player owner, string prefabName, Vector3 position, Quaternion rotation, object[] data = null)
+        public static GameObject InstantiateAs(Player owner, string prefabName, Vector3 position, Quaternion rotation)
         {
             GameObject prefab = Resources.Load<GameObject>(prefabName);
             if (prefab == null)
@@ -211,10 +167,8 @@ namespace Photon.Pun
             }
             foreach (PhotonView view in views)
             {
-                view.ViewID = owner.ActorNumber * 1000 + ++lastViewId;
-                view.InstantiationId = view.ViewID;
+                view.InstantiationId = owner.ActorNumber * 1000 + ++lastViewId;
                 view.OwnerActorNr = owner.ActorNumber;
-                view.InstantiationData = data;
             }
             instance.SetActive(wasActive);
             return instance;
@@ -223,11 +177,6 @@ namespace Photon.Pun
         public static void Destroy(GameObject targetGo)
         {
             UnityEngine.Object.Destroy(targetGo);
-        }
-
-        public static void Destroy(PhotonView targetView)
-        {
-            UnityEngine.Object.Destroy(targetView.gameObject);
         }
 
         private static void DestroyViews(Func<PhotonView, bool> match)

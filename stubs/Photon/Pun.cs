@@ -1,5 +1,4 @@
 // Stand-in for Photon PUN components: PhotonView, MonoBehaviourPun(Callbacks), PhotonMessageInfo.
-using ExitGames.Client.Photon;
 using Photon.Realtime;
 using UnityEngine;
 
@@ -7,9 +6,7 @@ namespace Photon.Pun
 {
     public class PhotonView : MonoBehaviour
     {
-        public int ViewID { get; set; }
         public int OwnerActorNr { get; internal set; }
-        public object[] InstantiationData { get; set; }
         internal int InstantiationId;
 
         public Player Owner => PhotonNetwork.CurrentRoom == null ? null
@@ -17,25 +14,17 @@ namespace Photon.Pun
 
         public bool IsMine => OwnerActorNr == 0 ? !PhotonNetwork.InRoom || PhotonNetwork.IsMasterClient : OwnerActorNr == PhotonNetwork.LocalPlayer.ActorNumber;
         public bool AmOwner => IsMine;
-
-        public void TransferOwnership(Player newOwner) => OwnerActorNr = newOwner.ActorNumber;
-        public void TransferOwnership(int newOwnerId) => OwnerActorNr = newOwnerId;
     }
 
     public struct PhotonMessageInfo
     {
         private readonly int timeInt;
-        public readonly Player Sender;
-        public readonly PhotonView photonView;
 
         public PhotonMessageInfo(Player player, int timestamp, PhotonView view)
         {
-            Sender = player;
             timeInt = timestamp;
-            photonView = view;
         }
 
-        public int SentServerTimestamp => timeInt;
         public double SentServerTime => (uint)timeInt / 1000.0;
     }
 
@@ -50,18 +39,13 @@ namespace Photon.Pun
         public PhotonView photonView => pvCache != null ? pvCache : (pvCache = GetComponentInParent<PhotonView>());
     }
 
-    public class MonoBehaviourPunCallbacks : MonoBehaviourPun, IInRoomCallbacks, IMatchmakingCallbacks, IConnectionCallbacks
+    public class MonoBehaviourPunCallbacks : MonoBehaviourPun, IInRoomCallbacks, IMatchmakingCallbacks
     {
         public virtual void OnEnable() => PhotonNetwork.AddCallbackTarget(this);
         public virtual void OnDisable() => PhotonNetwork.RemoveCallbackTarget(this);
         public virtual void OnPlayerEnteredRoom(Player newPlayer) { }
         public virtual void OnPlayerLeftRoom(Player otherPlayer) { }
-        public virtual void OnRoomPropertiesUpdate(Hashtable propertiesThatChanged) { }
-        public virtual void OnPlayerPropertiesUpdate(Player targetPlayer, Hashtable changedProps) { }
-        public virtual void OnMasterClientSwitched(Player newMasterClient) { }
-        public virtual void OnCreatedRoom() { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnLeftRoom() { }
-        public virtual void OnDisconnected(DisconnectCause cause) { }
     }
 }

@@ -17,9 +17,7 @@ namespace Photon.Realtime
         }
 
         public int ActorNumber { get; internal set; }
-        public string UserId { get; internal set; }
-        public Hashtable CustomProperties { get; } = new Hashtable();
-        public bool IsLocal => PhotonNetwork.LocalPlayer == this;
+        public string UserId { get; }
         public bool IsMasterClient => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.MasterClientId == ActorNumber;
 
         public string NickName
@@ -28,25 +26,12 @@ namespace Photon.Realtime
             set { nickName = value ?? ""; }
         }
 
-        public bool SetCustomProperties(Hashtable propertiesToSet)
-        {
-            foreach (var kv in propertiesToSet)
-            {
-                CustomProperties[kv.Key] = kv.Value;
-            }
-            if (PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.Players.ContainsKey(ActorNumber))
-            {
-                PhotonNetwork.Dispatch<IInRoomCallbacks>(c => c.OnPlayerPropertiesUpdate(this, propertiesToSet));
-            }
-            return true;
-        }
-
         public override string ToString() => $"#{ActorNumber:00} '{NickName}'";
     }
 
     public class RoomInfo
     {
-        public RoomInfo(string roomName, Hashtable roomProperties, int playerCount = 0, int maxPlayers = 0)
+        public RoomInfo(string roomName, Hashtable roomProperties, int playerCount, int maxPlayers)
         {
             Name = roomName;
             if (roomProperties != null)
@@ -63,8 +48,7 @@ namespace Photon.Realtime
         private readonly int playerCountListed;
         public string Name { get; }
         public Hashtable CustomProperties { get; } = new Hashtable();
-        public int MaxPlayers { get; set; }
-        public bool IsOpen { get; set; } = true;
+        public int MaxPlayers { get; }
         public bool IsVisible { get; set; } = true;
         public virtual int PlayerCount => playerCountListed;
     }
@@ -83,45 +67,17 @@ namespace Photon.Realtime
         {
             return Players.TryGetValue(id, out Player player) ? player : null;
         }
-
-        public bool SetCustomProperties(Hashtable propertiesToSet)
-        {
-            foreach (var kv in propertiesToSet)
-            {
-                CustomProperties[kv.Key] = kv.Value;
-            }
-            PhotonNetwork.Dispatch<IInRoomCallbacks>(c => c.OnRoomPropertiesUpdate(propertiesToSet));
-            return true;
-        }
     }
 
     public enum ReceiverGroup
     {
         Others = 0,
-        All = 1,
-        MasterClient = 2
-    }
-
-    public enum EventCaching
-    {
-        DoNotCache = 0,
-        AddToRoomCache = 4,
-        AddToRoomCacheGlobal = 5,
-        RemoveFromRoomCache = 6
+        All = 1
     }
 
     public class RaiseEventOptions
     {
-        public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-        public EventCaching CachingOption;
         public ReceiverGroup Receivers;
-        public int[] TargetActors;
-    }
-
-    public enum DisconnectCause
-    {
-        None = 0,
-        DisconnectByClientLogic = 13
     }
 
     public interface IOnEventCallback
@@ -133,20 +89,11 @@ namespace Photon.Realtime
     {
         void OnPlayerEnteredRoom(Player newPlayer);
         void OnPlayerLeftRoom(Player otherPlayer);
-        void OnRoomPropertiesUpdate(Hashtable propertiesThatChanged);
-        void OnPlayerPropertiesUpdate(Player targetPlayer, Hashtable changedProps);
-        void OnMasterClientSwitched(Player newMasterClient);
     }
 
     public interface IMatchmakingCallbacks
     {
-        void OnCreatedRoom();
         void OnJoinedRoom();
         void OnLeftRoom();
-    }
-
-    public interface IConnectionCallbacks
-    {
-        void OnDisconnected(DisconnectCause cause);
     }
 }

@@ -10,21 +10,17 @@ namespace Rewired
     {
         internal readonly InputState state = new InputState();
 
-        protected Controller(int id, string name, string hardwareName, ControllerType type)
+        protected Controller(int id, string name, ControllerType type)
         {
             this.id = id;
             this.name = name;
-            this.hardwareName = hardwareName;
             this.type = type;
         }
 
         public int id { get; }
         public string name { get; }
-        public string hardwareName { get; }
         public ControllerType type { get; }
-        public bool isConnected { get; internal set; } = true;
 
-        public bool GetAnyButton() => state.AnyHeld();
         public bool GetAnyButtonDown() => state.AnyDown();
 
         // Stand-in device (host/tests): the button mapped to an action; seen from the next engine frame on.
@@ -36,7 +32,7 @@ namespace Rewired
 
     public class Joystick : Controller
     {
-        public Joystick(int id, string name, string hardwareName) : base(id, name, hardwareName, ControllerType.Joystick)
+        public Joystick(int id, string name) : base(id, name, ControllerType.Joystick)
         {
         }
     }
@@ -83,7 +79,6 @@ namespace Rewired
         public float Axis(int id) => axes.TryGetValue(id, out float v) ? v : 0f;
         public bool Get(int id) => buttons.TryGetValue(id, out var b) && Held(b);
         public bool Down(int id) => buttons.TryGetValue(id, out var b) && b.down == Now;
-        public bool Up(int id) => buttons.TryGetValue(id, out var b) && b.up == Now;
         public bool AnyHeld() => buttons.Values.Any(Held);
         public bool AnyDown() => buttons.Values.Any(b => b.down == Now);
 

@@ -8,22 +8,17 @@ namespace Rewired
 {
     public enum ControllerType
     {
-        Keyboard = 0,
-        Mouse = 1,
-        Joystick = 2,
-        Custom = 20
+        Joystick = 2
     }
 
     public class ControllerStatusChangedEventArgs : EventArgs
     {
-        public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
+        public ControllerStatusChangedEventArgs(int controllerId, ControllerType controllerType)
         {
-            this.name = name;
             this.controllerId = controllerId;
             this.controllerType = controllerType;
         }
 
-        public string name { get; }
         public int controllerId { get; }
         public ControllerType controllerType { get; }
     }
@@ -54,9 +49,9 @@ namespace Rewired
                     allPlayers = new List<Player>();
                     for (int i = 0; i < PlayerCount; i++)
                     {
-                        allPlayers.Add(new Player(i, "Player" + i));
+                        allPlayers.Add(new Player(i));
                     }
-                    allPlayers.Add(new Player(SystemPlayerId, "System"));
+                    allPlayers.Add(new Player(SystemPlayerId));
                 }
                 return allPlayers;
             }
@@ -85,26 +80,25 @@ namespace Rewired
         }
 
         // Stand-in device (host/tests): plugs in a joystick; like Rewired's auto-assign it goes to player 0, then ControllerConnectedEvent is raised.
-        public static Joystick ConnectJoystick(string name = "Gamepad", string hardwareName = null)
+        public static Joystick ConnectJoystick(string name = "Gamepad")
         {
-            var joystick = new Joystick(++lastJoystickId, name, hardwareName ?? name);
+            var joystick = new Joystick(++lastJoystickId, name);
             joysticks.Add(joystick);
             players.GetPlayer(0).controllers.AddController(joystick, false);
-            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
+            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
             return joystick;
         }
 
         // Stand-in device (host/tests): unplugs a joystick: ControllerPreDisconnectEvent (still assigned), removal from every player, ControllerDisconnectedEvent.
         public static void DisconnectJoystick(Joystick joystick)
         {
-            var args = new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick);
+            var args = new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick);
             ControllerPreDisconnectEvent?.Invoke(args);
             foreach (Player player in AllPlayers)
             {
                 player.controllers.RemoveController(joystick);
             }
             joysticks.Remove(joystick);
-            joystick.isConnected = false;
             ControllerDisconnectedEvent?.Invoke(args);
         }
 
@@ -123,19 +117,12 @@ namespace Rewired
 
         public sealed class PlayerHelper
         {
-            public int playerCount => PlayerCount;
-            public IList<Player> Players => AllPlayers.Where(p => p.id != SystemPlayerId).ToList();
-            public IList<Player> AllPlayers => ReInput.AllPlayers.ToList();
-
             public Player GetPlayer(int playerId) => ReInput.AllPlayers.FirstOrDefault(p => p.id == playerId);
             public Player GetSystemPlayer() => GetPlayer(SystemPlayerId);
         }
 
         public sealed class ControllerHelper
         {
-            public int joystickCount => joysticks.Count;
-            public IList<Joystick> Joysticks => joysticks.ToList();
-
             public Joystick GetJoystick(int joystickId) => joysticks.FirstOrDefault(j => j.id == joystickId);
 
             public Controller GetController(ControllerType controllerType, int controllerId)

@@ -49,7 +49,6 @@ namespace RootMotion.FinalIK
     [Serializable]
     public class IKConstraintBend
     {
-        public Transform bendGoal;
         public float weight;
     }
 

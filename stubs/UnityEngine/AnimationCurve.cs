@@ -26,15 +26,6 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys) { if (keys != null) foreach (Keyframe k in keys) AddKey(k); }
 
-        public Keyframe[] keys
-        {
-            get { return m_Keys.ToArray(); }
-            set { m_Keys.Clear(); if (value != null) foreach (Keyframe k in value) AddKey(k); }
-        }
-
-        public int length => m_Keys.Count;
-        public Keyframe this[int i] => m_Keys[i];
-
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
         public int AddKey(Keyframe key)
         {

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Animator with controller parameters, layers and current states (no clips are played).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -132,17 +131,11 @@ namespace UnityEngine
         }
 
         public float GetFloat(string name) => Get<float>(StringToHash(name));
-        public float GetFloat(int id) => Get<float>(id);
         public void SetFloat(string name, float value) => Set(StringToHash(name), value);
-        public void SetFloat(int id, float value) => Set(id, value);
         public int GetInteger(string name) => Get<int>(StringToHash(name));
-        public int GetInteger(int id) => Get<int>(id);
         public void SetInteger(string name, int value) => Set(StringToHash(name), value);
-        public void SetInteger(int id, int value) => Set(id, value);
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
-        public bool GetBool(int id) => Get<bool>(id);
         public void SetBool(string name, bool value) => Set(StringToHash(name), value);
-        public void SetBool(int id, bool value) => Set(id, value);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => m_States[layerIndex];
 

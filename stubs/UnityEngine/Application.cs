@@ -6,8 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13,
-        LinuxEditor = 16, PS4 = 25, XboxOne = 27, Switch = 32, GameCoreXboxSeries = 36, GameCoreXboxOne = 37, PS5 = 38
+        OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, PS4 = 25, XboxOne = 27, Switch = 32
     }
 
     public static class Application
@@ -26,7 +25,6 @@ namespace UnityEngine
                 Directory.CreateDirectory(s_persistentDataPath);
                 return s_persistentDataPath;
             }
-            set { s_persistentDataPath = value; }
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }

@@ -5,28 +5,11 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> m_Completed;
         private readonly Func<bool> m_Step;
 
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value?.Invoke(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove => m_Completed -= value;
-        }
+        public bool allowSceneActivation { get; } = true;
 
         internal AsyncOperation(Func<AsyncOperation, bool> step)
         {
@@ -42,8 +25,6 @@ namespace UnityEngine
             }
             progress = 1f;
             isDone = true;
-            m_Completed?.Invoke(this);
-            m_Completed = null;
             return false;
         }
     }

@@ -6,21 +6,19 @@ namespace UnityEngine
     public enum AudioVelocityUpdateMode
     {
         Auto = 0,
-        Fixed = 1,
         Dynamic = 2
     }
 
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
 
         public float length => frequency == 0 ? 0f : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -35,7 +33,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
 
         public float time
         {

@@ -11,7 +11,6 @@ namespace UnityEngine
         [SerializeField] private float m_Alpha = 1f;
 
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
 
         public float alpha

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
+        public PhysicMaterial sharedMaterial { get; }
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
@@ -66,9 +66,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 n = Vector3.zero;
-            n[axis] = d[axis] > 0f ? -1f : 1f;
-            hit = new RaycastHit { point = ray.GetPoint(enter), normal = transform.rotation * n, distance = enter, collider = this };
+            hit = new RaycastHit { point = ray.GetPoint(enter), distance = enter, collider = this };
             return true;
         }
     }
@@ -108,7 +106,7 @@ namespace UnityEngine
                 return false;
             }
             Vector3 p = ray.GetPoint(t);
-            hit = new RaycastHit { point = p, normal = (p - c).normalized, distance = t, collider = this };
+            hit = new RaycastHit { point = p, distance = t, collider = this };
             return true;
         }
     }

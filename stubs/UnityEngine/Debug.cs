@@ -3,13 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public interface ILogger
     {
         bool logEnabled { get; set; }
-        void Log(LogType logType, object message);
-        void LogException(Exception exception);
     }
 
     public class Logger : ILogger
@@ -40,13 +38,9 @@ namespace UnityEngine
         public static bool isDebugBuild => true;
 
         public static void Log(object message) { s_logger.Log(LogType.Log, message); }
-        public static void Log(object message, Object context) { s_logger.Log(LogType.Log, message); }
         public static void LogWarning(object message) { s_logger.Log(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { s_logger.Log(LogType.Warning, message); }
         public static void LogError(object message) { s_logger.Log(LogType.Error, message); }
-        public static void LogError(object message, Object context) { s_logger.Log(LogType.Error, message); }
         public static void LogException(Exception exception) { s_logger.LogException(exception); }
-        public static void LogException(Exception exception, Object context) { s_logger.LogException(exception); }
 
         public static void ResetStandIn() { s_logger.logEnabled = true; }
     }

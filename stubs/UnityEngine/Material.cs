@@ -47,9 +47,7 @@ namespace UnityEngine
     {
         internal Dictionary<int, object> values = new Dictionary<int, object>();
 
-        public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => values[nameID] = value;
-        public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => values[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => values.TryGetValue(nameID, out object v) && v is float f ? f : 0f;
@@ -66,8 +64,6 @@ namespace UnityEngine
     {
         private Dictionary<int, object> m_Values = new Dictionary<int, object>();
         private List<string> m_Keywords = new List<string>();
-        private List<string> m_DisabledPasses = new List<string>();
-        private Dictionary<string, string> m_Tags = new Dictionary<string, string>();
         private int m_RenderQueue = -1;
 
         public Shader shader;
@@ -114,45 +110,18 @@ namespace UnityEngine
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
 
-        public void SetShaderPassEnabled(string passName, bool enabled)
-        {
-            m_DisabledPasses.Remove(passName.ToLowerInvariant());
-            if (!enabled)
-            {
-                m_DisabledPasses.Add(passName.ToLowerInvariant());
-            }
-        }
+        public void SetShaderPassEnabled(string passName, bool enabled) { }
 
-        public bool GetShaderPassEnabled(string passName) => !m_DisabledPasses.Contains(passName.ToLowerInvariant());
-
-        public void SetOverrideTag(string tag, string val)
-        {
-            if (string.IsNullOrEmpty(val))
-            {
-                m_Tags.Remove(tag);
-            }
-            else
-            {
-                m_Tags[tag] = val;
-            }
-        }
-
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue = "")
-        {
-            return m_Tags.TryGetValue(tag, out string v) ? v : defaultValue;
-        }
+        public void SetOverrideTag(string tag, string val) { }
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
             m_Values = new Dictionary<int, object>(mat.m_Values);
             m_Keywords = new List<string>(mat.m_Keywords);
-            m_DisabledPasses = new List<string>(mat.m_DisabledPasses);
-            m_Tags = new Dictionary<string, string>(mat.m_Tags);
             m_RenderQueue = mat.m_RenderQueue;
         }
 
         public bool HasProperty(string name) => m_Values.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => m_Values.ContainsKey(nameID);
 
         private T Get<T>(int id)
         {
@@ -160,17 +129,13 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => m_Values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int nameID, float value) => m_Values[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => Get<float>(nameID);
         public void SetColor(string name, Color value) => m_Values[Shader.PropertyToID(name)] = value;
-        public void SetColor(int nameID, Color value) => m_Values[nameID] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => m_Values.TryGetValue(nameID, out object v) && v is Vector4 c ? (Color)c : Get<Color>(nameID);
         public void SetVector(string name, Vector4 value) => m_Values[Shader.PropertyToID(name)] = value;
-        public Vector4 GetVector(string name) => m_Values.TryGetValue(Shader.PropertyToID(name), out object v) && v is Color c ? (Vector4)c : Get<Vector4>(Shader.PropertyToID(name));
         public void SetTexture(string name, Texture value) => m_Values[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int nameID, Texture value) => m_Values[nameID] = value;
         public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => m_Values.TryGetValue(nameID, out object v) ? v as Texture : null;
 

@@ -4,7 +4,6 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         private Vector3[] m_Vertices = new Vector3[0];
-        private Vector3[] m_Normals = new Vector3[0];
         private int[] m_Triangles = new int[0];
 
         public Bounds bounds { get; set; }
@@ -40,7 +39,6 @@ namespace UnityEngine
         public void Clear()
         {
             m_Vertices = new Vector3[0];
-            m_Normals = new Vector3[0];
             m_Triangles = new int[0];
             bounds = default(Bounds);
         }
@@ -62,20 +60,6 @@ namespace UnityEngine
 
         public void RecalculateNormals()
         {
-            Vector3[] n = new Vector3[m_Vertices.Length];
-            for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-            {
-                int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-                Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-                n[a] += face;
-                n[b] += face;
-                n[c] += face;
-            }
-            for (int i = 0; i < n.Length; i++)
-            {
-                n[i] = n[i].normalized;
-            }
-            m_Normals = n;
         }
 
         internal Mesh Copy()
@@ -84,7 +68,6 @@ namespace UnityEngine
             {
                 name = name,
                 m_Vertices = m_Vertices,
-                m_Normals = m_Normals,
                 m_Triangles = m_Triangles,
                 bounds = bounds,
                 subMeshCount = subMeshCount
@@ -119,7 +102,6 @@ namespace UnityEngine
                 }
                 return m_Mesh;
             }
-            set { sharedMesh = value; }
         }
     }
 }

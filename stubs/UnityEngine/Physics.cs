@@ -7,11 +7,8 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
         public Collider collider;
-
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
@@ -44,16 +41,6 @@ namespace UnityEngine
                 }
             }
             return found;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(origin, direction, out RaycastHit _, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(ray, out RaycastHit _, maxDistance, layerMask);
         }
 
         private static List<Collider> ActiveColliders()

@@ -139,7 +139,7 @@ namespace UnityEngine
                     if (mb.m_onEnabled) { mb.m_onEnabled = false; Send(mb, "OnDisable"); }
                 foreach (MonoBehaviour mb in list.SelectMany(g => g.m_components.OfType<MonoBehaviour>()).ToList())
                     if (mb.m_awoken && !mb.m_destroyCalled) { mb.m_destroyCalled = true; Send(mb, "OnDestroy"); }
-                if (go.transform.m_parent != null) go.transform.SetParentRaw(null, -1);
+                if (go.transform.m_parent != null) go.transform.SetParentRaw(null);
                 foreach (GameObject g in list)
                 {
                     foreach (Component c in g.m_components) MarkDead(c);
@@ -179,7 +179,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { m_owner = owner, m_root = routine, m_frame = Time.frameCount };
+            Coroutine c = new Coroutine { m_owner = owner, m_frame = Time.frameCount };
             c.m_stack.Push(routine);
             s_coroutines.Add(c);
             Advance(c);
@@ -211,7 +211,6 @@ namespace UnityEngine
                 if (y is IEnumerator ie) { c.m_stack.Push(ie); continue; }
                 c.m_wait = y;
                 c.m_frame = Time.frameCount;
-                if (y is WaitForSeconds w) c.m_resumeAt = Time.time + w.m_Seconds;
                 return;
             }
             Finish(c);
@@ -225,7 +224,6 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame) return p == Phase.End;
             if (w is WaitForFixedUpdate) return p == Phase.Fixed;
             if (p != Phase.Update || c.m_frame >= Time.frameCount) return false;
-            if (w is WaitForSeconds) return Time.time >= c.m_resumeAt;
             if (w is Coroutine other) return other.m_done;
             if (w is AsyncOperation op) return op.isDone;
             return true;

@@ -42,20 +42,20 @@ namespace UnityEngine
                 {
                     return null;
                 }
-                Instance(0);
+                Instance();
                 return m_Materials[0];
             }
             set { sharedMaterial = value; }
         }
 
-        private void Instance(int i)
+        private void Instance()
         {
-            Material m = m_Materials[i];
+            Material m = m_Materials[0];
             if (m != null && !m_Instances.Contains(m))
             {
                 m = new Material(m) { name = m.name + " (Instance)" };
                 m_Instances.Add(m);
-                m_Materials[i] = m;
+                m_Materials[0] = m;
             }
         }
 
@@ -103,7 +103,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer
     {
-        public int subMeshStartIndex { get; internal set; }
+        public int subMeshStartIndex { get; }
     }
 
     public class SkinnedMeshRenderer : Renderer
@@ -131,7 +131,6 @@ namespace UnityEngine
         public Gradient colorGradient
         {
             get { return m_Gradient.Copy(); }
-            set { m_Gradient = value.Copy(); }
         }
 
         public Color startColor

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Resources (a registry of assets by path that the host or a test fills).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float deltaTime => s_inFixed ? fixedDeltaTime : s_deltaTime;
         public static float unscaledTime => (float)s_unscaledTime;
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
-        public static float fixedTime => (float)s_fixedTime;
         internal static bool FixedStepDue => s_fixedTime + fixedDeltaTime <= s_time + 1e-6;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world pose) and RectTransform.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -33,9 +32,9 @@ namespace UnityEngine
 
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -55,7 +54,7 @@ namespace UnityEngine
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 
-        public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+        public Transform parent { get { return m_parent; } }
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
@@ -64,7 +63,7 @@ namespace UnityEngine
             if (p == m_parent) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
-            SetParentRaw(p, -1);
+            SetParentRaw(p);
             if (worldPositionStays)
             {
                 position = pos;
@@ -74,16 +73,11 @@ namespace UnityEngine
             PlayerLoop.RefreshTree(gameObject);
         }
 
-        internal void SetParentRaw(Transform p, int index)
+        internal void SetParentRaw(Transform p)
         {
             if (m_parent != null) m_parent.m_children.Remove(this);
             m_parent = p;
-            if (p != null)
-            {
-                if (index < 0 || index > p.m_children.Count) p.m_children.Add(this);
-                else p.m_children.Insert(index, this);
-            }
-           
+            if (p != null) p.m_children.Add(this);
         }
 
         public int GetSiblingIndex() => m_parent == null ? PlayerLoop.RootIndex(this) : m_parent.m_children.IndexOf(this);
@@ -112,14 +106,6 @@ namespace UnityEngine
         {
             for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true;
             return false;
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
         }
 
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();

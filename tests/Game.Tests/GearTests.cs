@@ -372,7 +372,7 @@ namespace Game.Tests
         [Fact]
         public void DecryptAssetBundleOpensFirstSceneAndMissingBundleLeavesScene()
         {
-            string maps = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/SkaterXL/Maps";
+            string maps = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + $"/{nameof(SkaterXL)}/Maps";
             AssetBundle.Add(Path.Combine(maps, "park"), new AssetBundle().AddScene("Assets/Park.unity").AddScene("Assets/Other.unity"));
             SceneManager.Add("Park", () => new GameObject("Park Root"));
             var missing = Add<DecryptAssetBundle>();

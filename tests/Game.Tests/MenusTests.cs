@@ -186,7 +186,7 @@ namespace Game.Tests
             var item = Add<IntSliderItem>();
             item.selectable = slider;
             item.label = "Volume";
-            item.localize = false;
+            I2.Loc.LocalizationManager.Add("Volume", "Lautstärke");
             item.max = 10;
             item.format = "{0}%";
             int stored = 4;
@@ -196,7 +196,7 @@ namespace Game.Tests
             item.UpdateItem();
             item.UpdateItem();
             Assert.Equal(4f, slider.value);
-            Assert.Equal("Volume", slider.label.text);
+            Assert.Equal("Lautstärke", slider.label.text);
             slider.value = 7f;
             Assert.Equal(new[] { 7 }, set);
             Assert.Equal(new[] { "4%", "7%" }, shown);

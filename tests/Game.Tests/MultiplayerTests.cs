@@ -260,7 +260,7 @@ namespace Game.Tests
         public void RoomInfoNamesPlayersOfJoinedRoomOnly()
         {
             var menu = Menus();
-            PhotonNetwork.AddRemotePlayer("Third");
+            var third = PhotonNetwork.AddRemotePlayer("Third");
             PhotonNetwork.CurrentRoom.CustomProperties[MultiplayerManager.MAPNAME_PROP_KEY] = "Park";
             PhotonNetwork.CurrentRoom.CustomProperties[MultiplayerManager.MAPID_PROP_KEY] = "park-hash";
             LevelManager.Instance.HashToLevelDict["park-hash"] = new LevelInfo();
@@ -270,6 +270,8 @@ namespace Game.Tests
             Assert.Equal(-660f, info.panel.anchoredPosition3D.x);
             Assert.Equal(new[] { "Room", "PUBLIC", "Park", "3 / -", "" }, Texts(info));
             Assert.Equal(new[] { "Me (Master)", "Other", "Third" }, Rows(info.listView));
+            PhotonNetwork.RemoveRemotePlayer(third);
+            Assert.Equal(new[] { "Me (Master)", "Other" }, Rows(info.listView));
 
             menu.ViewRoomList();
             menu.ViewRoomInfo(new RoomInfo("Listed", null, 5, 8) { IsVisible = false }, false);

@@ -7,10 +7,7 @@ namespace SkaterXL.Core
 	public enum AlphaMaskLocation
 	{
 		Head,
-		Torso,
-		Arms,
-		Legs,
-		Feet
+		Torso
 	}
 
 	[Serializable]

@@ -32,11 +32,7 @@ namespace SkaterXL.Data
 
 	public enum PopType
 	{
-		None,
-		Ollie,
-		Nollie,
-		Switch,
-		Fakie
+		None
 	}
 
 	public class JumpEvent : GPEvent

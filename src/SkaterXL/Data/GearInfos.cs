@@ -7,24 +7,14 @@ namespace SkaterXL.Data
 {
 	public interface ICharacterCustomizationItem
 	{
-		string GetName();
 	}
 
 	public interface IGearFilter
 	{
-		string GetLabel();
-
-		bool Includes(ICharacterCustomizationItem item);
 	}
 
 	public enum GearRoomCameraView
 	{
-		Full,
-		Head,
-		Torso,
-		Legs,
-		Feet,
-		Board
 	}
 
 	[Serializable]
@@ -50,11 +40,6 @@ namespace SkaterXL.Data
 		public bool isCustom;
 		public MaterialChange[] materialChanges;
 
-		public string GetName()
-		{
-			return name;
-		}
-
 		public override string ToString()
 		{
 			return "[" + type + "] " + name;
@@ -79,11 +64,8 @@ namespace SkaterXL.Data
 	public enum ClothingGearCategory
 	{
 		Hat,
-		Hair,
 		Top,
-		Bottom,
-		Socks,
-		Shoes
+		Bottom
 	}
 
 	public static class GearCategoryHelper

@@ -10,24 +10,14 @@ namespace BFS.ConsoleManagers.Achievements
     {
         public int m_ID;
         public string m_Title;
-        public string m_DescriptionUnlocked;
-        public string m_DescriptionLocked;
         public int m_Total;
-        public string m_GooglePlayGamesID;
-        public string m_SteamID;
-        public string m_AppleGameCenterID;
 
         public AchievementData(int id, string title, string descriptionUnlocked, string descriptionLocked, int total,
             string googlePlayGamesID, string steamID, string appleGameCenterID)
         {
             m_ID = id;
             m_Title = title;
-            m_DescriptionUnlocked = descriptionUnlocked;
-            m_DescriptionLocked = descriptionLocked;
             m_Total = total;
-            m_GooglePlayGamesID = googlePlayGamesID;
-            m_SteamID = steamID;
-            m_AppleGameCenterID = appleGameCenterID;
         }
     }
 

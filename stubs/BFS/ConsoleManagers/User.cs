@@ -66,12 +66,9 @@ namespace BFS.ConsoleManagers.UserProfileDisplay
 
     public class UserProfileDisplayManager : MonoBehaviourSingletonPersistent<UserProfileDisplayManager>
     {
-        public string LastShownUserId { get; private set; }
-
-        // No platform profile page: the request is logged and remembered.
+        // No platform profile page: the request is logged.
         public void ShowUserProfile(IConsoleUser user, string userIdToShow)
         {
-            LastShownUserId = userIdToShow;
             Debug.Log($"[Platform] {user?.UserDisplayName} views the profile of {userIdToShow}");
         }
     }

@@ -1,11 +1,7 @@
-// Stand-in for the maker's key input helper (BFSUtilities.LangInput): keys read through the engine's Input.
-using UnityEngine;
-
+// Stand-in for the maker's key input helper (BFSUtilities.LangInput): only aliased, nothing in it is called.
 namespace BFSUtilities
 {
     public static class LangInput
     {
-        public static bool GetKey(KeyCode key) => Input.GetKey(key);
-        public static bool GetKeyDown(KeyCode key) => Input.GetKeyDown(key);
     }
 }

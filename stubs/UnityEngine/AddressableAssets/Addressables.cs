@@ -7,7 +7,6 @@ namespace UnityEngine.AddressableAssets.ResourceLocators
 {
     public interface IResourceLocator
     {
-        string LocatorId { get; }
     }
 }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.AddressableAssets
     {
         private class Locator : IResourceLocator
         {
-            public string LocatorId => "AddressablesMainContentCatalog";
         }
 
         private const int InitializeFrames = 3;
@@ -93,14 +91,9 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<TObject>(StartLoad<TObject>(key, asset => asset));
         }
 
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true)
+        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false)
         {
             return new AsyncOperationHandle<GameObject>(StartLoad<GameObject>(key, prefab => Track(Object.Instantiate(prefab, parent, instantiateInWorldSpace))));
-        }
-
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true)
-        {
-            return new AsyncOperationHandle<GameObject>(StartLoad<GameObject>(key, prefab => Track(Object.Instantiate(prefab, position, rotation, parent))));
         }
 
         private static GameObject Track(GameObject instance)
@@ -125,16 +118,10 @@ namespace UnityEngine.AddressableAssets
     {
         [SerializeField] private string m_AssetGUID = "";
 
-        public AssetReference()
-        {
-        }
-
         public AssetReference(string guid)
         {
             m_AssetGUID = guid;
         }
-
-        public virtual string AssetGUID => m_AssetGUID;
 
         public virtual object RuntimeKey => m_AssetGUID;
 
@@ -144,13 +131,6 @@ namespace UnityEngine.AddressableAssets
         {
             return Addressables.InstantiateAsync(RuntimeKey, parent, instantiateInWorldSpace);
         }
-
-        public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Vector3 position, Quaternion rotation, Transform parent = null)
-        {
-            return Addressables.InstantiateAsync(RuntimeKey, position, rotation, parent);
-        }
-
-        public virtual bool ReleaseInstance(GameObject obj) => Addressables.ReleaseInstance(obj);
 
         public override string ToString() => "[" + m_AssetGUID + "]";
     }

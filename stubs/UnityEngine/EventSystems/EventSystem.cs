@@ -7,9 +7,7 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive()
         {
@@ -21,21 +19,8 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> m_EventSystems = new List<EventSystem>();
 
-        public static EventSystem current
-        {
-            get => m_EventSystems.Count > 0 ? m_EventSystems[0] : null;
-            set
-            {
-                int index = m_EventSystems.IndexOf(value);
-                if (index > 0)
-                {
-                    m_EventSystems.RemoveAt(index);
-                    m_EventSystems.Insert(0, value);
-                }
-            }
-        }
+        public static EventSystem current => m_EventSystems.Count > 0 ? m_EventSystems[0] : null;
 
-        public GameObject firstSelectedGameObject;
         public bool sendNavigationEvents = true;
 
         private GameObject m_CurrentSelected;
@@ -43,8 +28,6 @@ namespace UnityEngine.EventSystems
         private BaseInputModule m_CurrentInputModule;
 
         public GameObject currentSelectedGameObject => m_CurrentSelected;
-        public bool alreadySelecting => m_SelectionGuard;
-        public BaseInputModule currentInputModule => m_CurrentInputModule;
 
         public static void ResetStandIn()
         {
@@ -99,17 +82,10 @@ namespace UnityEngine.EventSystems
                 return;
             }
             BaseInputModule[] modules = GetComponents<BaseInputModule>();
-            foreach (BaseInputModule module in modules)
-            {
-                if (module.IsActive())
-                {
-                    module.UpdateModule();
-                }
-            }
             bool changedModule = false;
             foreach (BaseInputModule module in modules)
             {
-                if (module.IsActive() && module.IsModuleSupported() && module.ShouldActivateModule())
+                if (module.IsActive() && module.ShouldActivateModule())
                 {
                     if (m_CurrentInputModule != module)
                     {
@@ -149,11 +125,9 @@ namespace UnityEngine.EventSystems
 
         public abstract void Process();
 
-        public virtual bool IsModuleSupported() => true;
         public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
         public virtual void ActivateModule() { }
         public virtual void DeactivateModule() { }
-        public virtual void UpdateModule() { }
 
         protected virtual BaseEventData GetBaseEventData()
         {
@@ -172,12 +146,11 @@ namespace UnityEngine.EventSystems
                 m_AxisEventData = new AxisEventData(eventSystem);
             }
             m_AxisEventData.Reset();
-            m_AxisEventData.moveVector = new Vector2(x, y);
             m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
             return m_AxisEventData;
         }
 
-        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone = 0.6f)
+        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
         {
             if (new Vector2(x, y).sqrMagnitude < deadZone * deadZone)
             {
@@ -189,10 +162,6 @@ namespace UnityEngine.EventSystems
             }
             return y > 0 ? MoveDirection.Up : MoveDirection.Down;
         }
-    }
-
-    public abstract class PointerInputModule : BaseInputModule
-    {
     }
 
     public enum MoveDirection
@@ -209,7 +178,6 @@ namespace UnityEngine.EventSystems
         protected bool m_Used;
 
         public virtual void Reset() => m_Used = false;
-        public virtual void Use() => m_Used = true;
         public virtual bool used => m_Used;
     }
 
@@ -222,8 +190,6 @@ namespace UnityEngine.EventSystems
             m_EventSystem = eventSystem;
         }
 
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
-
         public GameObject selectedObject
         {
             get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
@@ -233,7 +199,6 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
 
         public AxisEventData(EventSystem eventSystem) : base(eventSystem)
@@ -246,12 +211,10 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left,
-            Right,
-            Middle
+            Left
         }
 
-        public InputButton button { get; set; }
+        public InputButton button { get; }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {

@@ -3,9 +3,7 @@ using System;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -22,23 +20,7 @@ namespace UnityEngine.Events
             m_Calls = Delegate.RemoveAll(m_Calls, call);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Calls = null;
-        }
-
         protected Delegate[] Listeners => m_Calls?.GetInvocationList() ?? Array.Empty<Delegate>();
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call) => AddDelegate(call);
-        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
-        public void Invoke()
-        {
-            foreach (UnityAction a in Listeners) a();
-        }
     }
 
     [Serializable]

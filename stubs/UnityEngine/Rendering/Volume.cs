@@ -18,7 +18,7 @@ namespace UnityEngine.Rendering
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
 
-        public T Add<T>(bool overrides = false) where T : VolumeComponent
+        public T Add<T>() where T : VolumeComponent
         {
             T component = ScriptableObject.CreateInstance<T>();
             components.Add(component);

@@ -53,34 +53,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             m_Op = op;
         }
 
-        public bool IsValid() => m_Op != null;
         public bool IsDone => m_Op.isDone;
-        public AsyncOperationStatus Status => m_Op.status;
         public float PercentComplete => m_Op.percent;
-        public object Result => m_Op.result;
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add
-            {
-                AsyncOperationHandle self = this;
-                m_Op.WhenDone(() => value(self));
-            }
-            remove { }
-        }
-
-        public Task<object> Task
-        {
-            get
-            {
-                var source = new TaskCompletionSource<object>();
-                Operation op = m_Op;
-                op.WhenDone(() => source.SetResult(op.result));
-                return source.Task;
-            }
-        }
-
-        public OperationAwaiter<object> GetAwaiter() => new OperationAwaiter<object>(m_Op);
     }
 
     public struct AsyncOperationHandle<TObject>
@@ -92,21 +66,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             m_Op = op;
         }
 
-        public bool IsValid() => m_Op != null;
-        public bool IsDone => m_Op.isDone;
         public AsyncOperationStatus Status => m_Op.status;
-        public float PercentComplete => m_Op.percent;
         public TObject Result => m_Op.result is TObject value ? value : default;
-
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add
-            {
-                AsyncOperationHandle<TObject> self = this;
-                m_Op.WhenDone(() => value(self));
-            }
-            remove { }
-        }
 
         public Task<TObject> Task
         {

@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         private readonly int m_Handle;
 
@@ -25,7 +25,6 @@ namespace UnityEngine.SceneManagement
         private SceneManager.SceneData data => SceneManager.Data(m_Handle);
 
         public string name => data?.name;
-        public int buildIndex => data != null ? data.buildIndex : -1;
         public bool isLoaded => data != null && data.isLoaded;
 
         public bool IsValid()
@@ -40,12 +39,6 @@ namespace UnityEngine.SceneManagement
                 .Where(t => t.parent == null && t.gameObject.scene.m_Handle == h)
                 .Select(t => t.gameObject).ToArray();
         }
-
-        public bool Equals(Scene other) => m_Handle == other.m_Handle;
-        public override bool Equals(object obj) => obj is Scene other && Equals(other);
-        public override int GetHashCode() => m_Handle;
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
     }
 
     public static class SceneManager
@@ -53,22 +46,17 @@ namespace UnityEngine.SceneManagement
         internal class SceneData
         {
             public string name;
-            public int buildIndex;
             public bool isLoaded;
         }
 
         internal const int dontDestroyOnLoadHandle = -1;
 
-        private static readonly List<string> s_BuildNames = new List<string>();
         private static readonly Dictionary<string, Action> s_Builds = new Dictionary<string, Action>();
         private static readonly Dictionary<int, SceneData> s_Scenes = new Dictionary<int, SceneData>();
         private static readonly List<int> s_Loaded = new List<int>();
         private static int s_NextHandle;
         private static int s_Active;
         private static int s_Building;
-
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
 
         static SceneManager()
         {
@@ -77,31 +65,24 @@ namespace UnityEngine.SceneManagement
 
         public static void Add(string sceneName, Action build)
         {
-            if (!s_Builds.ContainsKey(sceneName))
-            {
-                s_BuildNames.Add(sceneName);
-            }
             s_Builds[sceneName] = build;
         }
 
         public static void ResetStandIn()
         {
-            s_BuildNames.Clear();
             s_Builds.Clear();
             s_Scenes.Clear();
             s_Loaded.Clear();
-            sceneLoaded = null;
-            sceneUnloaded = null;
             s_NextHandle = 1;
             s_Building = 0;
-            s_Scenes[dontDestroyOnLoadHandle] = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, isLoaded = true };
-            s_Active = NewScene("", 0);
+            s_Scenes[dontDestroyOnLoadHandle] = new SceneData { name = "DontDestroyOnLoad", isLoaded = true };
+            s_Active = NewScene("");
         }
 
-        private static int NewScene(string name, int buildIndex)
+        private static int NewScene(string name)
         {
             int handle = s_NextHandle++;
-            s_Scenes[handle] = new SceneData { name = name, buildIndex = buildIndex, isLoaded = true };
+            s_Scenes[handle] = new SceneData { name = name, isLoaded = true };
             s_Loaded.Add(handle);
             return handle;
         }
@@ -114,16 +95,6 @@ namespace UnityEngine.SceneManagement
         internal static int handleForNewObjects => s_Building != 0 ? s_Building : s_Active;
 
         public static Scene GetActiveScene() => new Scene(s_Active);
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!s_Loaded.Contains(scene.handle))
-            {
-                return false;
-            }
-            s_Active = scene.handle;
-            return true;
-        }
 
         public static Scene GetSceneByName(string name)
         {
@@ -145,12 +116,12 @@ namespace UnityEngine.SceneManagement
             return null;
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             LoadSceneAsync(sceneName, mode);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             string name = Resolve(sceneName);
             if (name == null)
@@ -178,7 +149,7 @@ namespace UnityEngine.SceneManagement
                     Unload(old);
                 }
             }
-            int handle = NewScene(name, s_BuildNames.IndexOf(name));
+            int handle = NewScene(name);
             if (mode == LoadSceneMode.Single)
             {
                 s_Active = handle;
@@ -193,7 +164,6 @@ namespace UnityEngine.SceneManagement
             {
                 s_Building = previous;
             }
-            sceneLoaded?.Invoke(new Scene(handle), mode);
         }
 
         private static void Unload(int handle)
@@ -209,12 +179,6 @@ namespace UnityEngine.SceneManagement
             {
                 s_Active = s_Loaded[0];
             }
-            sceneUnloaded?.Invoke(scene);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
         }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)

@@ -7,8 +7,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private float m_VerticalNormalizedPosition = 1f;
 
-        public RectTransform content;
-
         public float verticalNormalizedPosition
         {
             get => m_VerticalNormalizedPosition;

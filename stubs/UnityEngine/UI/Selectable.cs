@@ -11,18 +11,12 @@ namespace UnityEngine.UI
     {
         public enum Mode
         {
-            None = 0,
             Horizontal = 1,
             Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            Automatic = 3
         }
 
         public Mode mode;
-        public Selectable selectOnUp;
-        public Selectable selectOnDown;
-        public Selectable selectOnLeft;
-        public Selectable selectOnRight;
 
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
@@ -39,11 +33,7 @@ namespace UnityEngine.UI
             s_Selectables.Clear();
         }
 
-        public Navigation navigation
-        {
-            get => m_Navigation;
-            set => m_Navigation = value;
-        }
+        public Navigation navigation => m_Navigation;
 
         public bool interactable
         {
@@ -94,15 +84,6 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        public virtual void Select()
-        {
-            if (EventSystem.current == null || EventSystem.current.alreadySelecting)
-            {
-                return;
-            }
-            EventSystem.current.SetSelectedGameObject(gameObject);
-        }
-
         public virtual void OnSelect(BaseEventData eventData)
         {
         }
@@ -132,25 +113,21 @@ namespace UnityEngine.UI
 
         public virtual Selectable FindSelectableOnLeft()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return m_Navigation.selectOnLeft;
             return (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(transform.rotation * Vector3.left) : null;
         }
 
         public virtual Selectable FindSelectableOnRight()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return m_Navigation.selectOnRight;
             return (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(transform.rotation * Vector3.right) : null;
         }
 
         public virtual Selectable FindSelectableOnUp()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return m_Navigation.selectOnUp;
             return (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(transform.rotation * Vector3.up) : null;
         }
 
         public virtual Selectable FindSelectableOnDown()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return m_Navigation.selectOnDown;
             return (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(transform.rotation * Vector3.down) : null;
         }
 
@@ -162,7 +139,7 @@ namespace UnityEngine.UI
             Selectable best = null;
             foreach (Selectable sel in s_Selectables)
             {
-                if (sel == this || !sel.IsInteractable() || sel.navigation.mode == Navigation.Mode.None)
+                if (sel == this || !sel.IsInteractable())
                 {
                     continue;
                 }
@@ -185,43 +162,16 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get => m_OnClick;
-            set => m_OnClick = value;
-        }
-
-        private void Press()
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            m_OnClick.Invoke();
-        }
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                Press();
-            }
         }
 
         public virtual void OnSubmit(BaseEventData eventData)
         {
-            Press();
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -236,11 +186,6 @@ namespace UnityEngine.UI
         {
             get => m_IsOn;
             set => Set(value, true);
-        }
-
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
         }
 
         private void Set(bool value, bool sendCallback)
@@ -264,14 +209,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                InternalToggle();
-            }
-        }
-
         public virtual void OnSubmit(BaseEventData eventData)
         {
             InternalToggle();
@@ -291,11 +228,7 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
+        public SliderEvent onValueChanged => m_OnValueChanged;
 
         public float minValue
         {
@@ -342,18 +275,7 @@ namespace UnityEngine.UI
             set => Set(value);
         }
 
-        public float normalizedValue
-        {
-            get => m_MinValue == m_MaxValue ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         private float stepSize => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
-
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
 
         protected override void OnEnable()
         {

@@ -23,11 +23,6 @@ namespace Rewired.Integration.UnityUI
         {
             base.ActivateModule();
             active = true;
-            if (eventSystem != null)
-            {
-                GameObject toSelect = eventSystem.currentSelectedGameObject != null ? eventSystem.currentSelectedGameObject : eventSystem.firstSelectedGameObject;
-                eventSystem.SetSelectedGameObject(toSelect, GetBaseEventData());
-            }
         }
 
         public override void DeactivateModule()
@@ -51,7 +46,7 @@ namespace Rewired.Integration.UnityUI
             foreach (int playerId in rewiredPlayerIds)
             {
                 Player player = ReInput.players.GetPlayer(playerId);
-                if (player == null || !player.isPlaying)
+                if (player == null)
                 {
                     continue;
                 }
@@ -65,7 +60,6 @@ namespace Rewired.Integration.UnityUI
                 lastMove = move;
                 return;
             }
-            ExecuteEvents.Execute(selected, GetBaseEventData(), ExecuteEvents.updateSelectedHandler);
             if (!eventSystem.sendNavigationEvents)
             {
                 return;
