@@ -8,8 +8,6 @@ namespace UnityEngine
         private readonly Func<bool> m_Step;
 
         public bool isDone { get; private set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; } = true;
 
         internal AsyncOperation(Func<AsyncOperation, bool> step)
         {
@@ -23,7 +21,6 @@ namespace UnityEngine
             {
                 return true;
             }
-            progress = 1f;
             isDone = true;
             return false;
         }

@@ -63,8 +63,15 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal int m_frame;
+        internal float m_resumeAt;
         internal bool m_done;
         internal Coroutine() { }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float m_Seconds;
+        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
@@ -93,7 +100,6 @@ namespace UnityEngine
                 return wait;
             }
         }
-        public override void Reset() { m_WaitUntil = -1f; }
     }
 
     public sealed class WaitWhile : CustomYieldInstruction

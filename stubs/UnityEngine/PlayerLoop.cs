@@ -211,6 +211,7 @@ namespace UnityEngine
                 if (y is IEnumerator ie) { c.m_stack.Push(ie); continue; }
                 c.m_wait = y;
                 c.m_frame = Time.frameCount;
+                if (y is WaitForSeconds w) c.m_resumeAt = Time.time + w.m_Seconds;
                 return;
             }
             Finish(c);
@@ -224,6 +225,7 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame) return p == Phase.End;
             if (w is WaitForFixedUpdate) return p == Phase.Fixed;
             if (p != Phase.Update || c.m_frame >= Time.frameCount) return false;
+            if (w is WaitForSeconds) return Time.time >= c.m_resumeAt;
             if (w is Coroutine other) return other.m_done;
             if (w is AsyncOperation op) return op.isDone;
             return true;

@@ -130,11 +130,6 @@ namespace UnityEngine.SceneManagement
             }
             return new AsyncOperation(op =>
             {
-                if (!op.allowSceneActivation)
-                {
-                    op.progress = 0.9f;
-                    return false;
-                }
                 Load(name, mode);
                 return true;
             });
