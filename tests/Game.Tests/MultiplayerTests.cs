@@ -121,6 +121,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MarkerLandsOnGroundUnderBoardAndReplacesThePrevious()
+        {
+            Chat();
+            MultiplayerInteractionDatabase.Instance.markers = new[] { new MultiplayerInteractionDatabase.ChatMarkerTemplate { prefabPath = "Marker" } };
+            Resources.Add("Marker", EngineHost.CreatePrefab("Marker"));
+            Add<BoxCollider>("Ground").size = new Vector3(10f, 0.2f, 10f);
+            Transform board = PlayerController.Instance.boardController.boardTransform;
+            GameObject[] Markers() => UnityEngine.Object.FindObjectsOfType<PhotonView>().Where(v => v.name.StartsWith("Marker")).Select(v => v.gameObject).ToArray();
+
+            board.position = new Vector3(1f, 0.8f, 2f);
+            chat.PlaceMarker(0);
+            Frames();
+            GameObject first = Assert.Single(Markers());
+            Assert.True(first.transform.position == new Vector3(1f, 0.1f, 2f));
+
+            board.position = new Vector3(1f, 5f, 2f);
+            chat.PlaceMarker(0);
+            Frames();
+            Assert.Same(first, Assert.Single(Markers()));
+
+            board.position = new Vector3(-1f, 0.5f, 0f);
+            chat.PlaceMarker(0);
+            Frames();
+            Assert.True(Assert.Single(Markers()).transform.position == new Vector3(-1f, 0.1f, 0f));
+        }
+
+        [Fact]
         public void DroppedMessagesAndHistoryOfNewest32()
         {
             Chat();
