@@ -11,7 +11,18 @@ public class LivePlaybackController : MonoBehaviour
 	public PlayerTransformStateHalf currentTransformState;
 	public CameraState currentCameraState;
 	public ControllerStateHalf currentControllerState;
-	public bool visible = true;
+	bool m_visible = true;
+
+	// Takes effect on the renderers at once.
+	public bool visible
+	{
+		get { return m_visible; }
+		set
+		{
+			m_visible = value;
+			UpdateRendererVisibility();
+		}
+	}
 
 	public void UpdateRendererVisibility()
 	{

@@ -390,6 +390,24 @@ public class NetworkPlayerSyncer : MonoBehaviourPunCallbacks, IPunRPCReceiver
         }
     }
 
+    public void OnEvent(ExitGames.Client.Photon.EventData photonEvent)
+    {
+        object[] content = photonEvent.CustomData as object[];
+        if (photonEvent.Code != NetworkPlayerState.FrameEventCode || (int)content[0] != photonView.ViewID)
+        {
+            return;
+        }
+
+        // A frame of this view's owner: its send time gives the lag, its play time moves by the offset.
+        byte[] data = (byte[])content[3];
+        ReplayPlayerFrameHalf frame = ReplayPlayerFrameHalfJobified.DeserializeJobified(data, 0).frame;
+        PhotonMessageInfo info = new PhotonMessageInfo(photonView.Owner, (int)Math.Round(frame.serverTime * 1000), photonView);
+        NetworkPlayerState state = GetState((NetworkPlayerStateEnum)(byte)content[1]);
+        frame.time = AdjustTimeOffset(frame.time, state != currentState, (float)content[2], info);
+        state.frameInterpolator.Add(frame);
+        updateNetStats(info, data.Length);
+    }
+
     public float AdjustTimeOffset(float time, bool goodChangeMoment, float sendRate, PhotonMessageInfo info)
     {
         // Measures how far the sender's time lags local play time, padded by one send interval.

@@ -25,7 +25,6 @@ public class PlayerTransformReference : MonoBehaviour
 		{
 			state.camera = new CameraState(cameraReference.transform.position, cameraReference.transform.rotation, cameraReference.fieldOfView);
 		}
-		lastState = state;
 		return Task.FromResult(state);
 	}
 

@@ -23,6 +23,9 @@ namespace Photon.Pun
         public static int ServerTimestamp => (int)Math.Round(UnityEngine.Time.unscaledTime * 1000.0);
         public static double Time => (uint)ServerTimestamp / 1000.0;
 
+        // Stand-in (host/tests): the other players of the room, who receive each event the local player raises.
+        public static event Action<EventData> OthersReceived;
+
         public static void AddCallbackTarget(object target)
         {
             if (!callbackTargets.Contains(target))
@@ -54,6 +57,7 @@ namespace Photon.Pun
                 return false;
             }
             Deliver(LocalPlayer.ActorNumber, eventCode, eventContent, raiseEventOptions);
+            OthersReceived?.Invoke(new EventData { Code = eventCode, CustomData = eventContent, Sender = LocalPlayer.ActorNumber });
             return true;
         }
 
@@ -195,6 +199,7 @@ namespace Photon.Pun
             localPlayer = null;
             CurrentRoom = null;
             callbackTargets.Clear();
+            OthersReceived = null;
             lastActorNumber = 0;
             lastViewId = 0;
         }

@@ -14,6 +14,7 @@ namespace Photon.Pun
 
         public bool IsMine => OwnerActorNr == 0 ? !PhotonNetwork.InRoom || PhotonNetwork.IsMasterClient : OwnerActorNr == PhotonNetwork.LocalPlayer.ActorNumber;
         public bool AmOwner => IsMine;
+        public int ViewID => InstantiationId;
     }
 
     public struct PhotonMessageInfo
@@ -28,7 +29,8 @@ namespace Photon.Pun
         public double SentServerTime => (uint)timeInt / 1000.0;
     }
 
-    public interface IPunRPCReceiver
+    // Receives the room's events.
+    public interface IPunRPCReceiver : IOnEventCallback
     {
     }
 

@@ -338,6 +338,8 @@ namespace Game.Tests
                 s.livePlayback = Add<LivePlaybackController>(parent: s.gameObject);
                 s.SkaterObject = Add<MeshRenderer>("Skater", s.livePlayback.gameObject).gameObject;
                 (s.livePlayback.transformReference = s.SkaterObject.AddComponent<PlayerTransformReference>()).root = s.SkaterObject.transform;
+                s.livePlayback.transformReference.transforms = new[] { Child(s.SkaterObject, "Bone").transform };
+                (MultiplayerManager.Instance.playerGameplayReference = Add<PlayerTransformReference>("Local")).root = new GameObject("Local Skater").transform;
                 s.PinObject = Add<MeshRenderer>("Pin", s.gameObject).gameObject;
                 GameObject g = s.gameObject;
                 (s.gameplayState, s.mapEditorState, s.pinState) = (Add<NPS_GamePlayState>(parent: g), Add<NPS_MapEditorState>(parent: g), Add<NPS_PinMoverState>(parent: g));
@@ -382,7 +384,7 @@ namespace Game.Tests
             Frames();
             Assert.Equal(State.None, s.currentStateEnum);
             s.SetHidden(true);
-            s.PoseAtSpawnPoint(new RespawnInfo { position = Vector3.one }, new PlayerTransformStateHalf { groundRotation = Quaternion.identity });
+            s.PoseAtSpawnPoint(new RespawnInfo { position = Vector3.one });
             Assert.Equal((true, Vector3.one), (s.SkaterObject.activeSelf, s.SkaterObject.transform.position));
             s.StopPosing();
             s.SetHidden(false);
@@ -478,6 +480,59 @@ namespace Game.Tests
             tmp.applyPlayerColor = false;
             tmp.SetName("You");
             Assert.Equal("You", text.text);
+        }
+
+        static void RaiseFrame(NetworkPlayerSyncer s, int view, float x) => PhotonNetwork.RaiseEventAs(s.photonView.Owner.ActorNumber, NetworkPlayerState.FrameEventCode, new object[] { view, (byte)State.GamePlay, 10f,
+            new ReplayPlayerFrameHalfJobified(new ReplayPlayerFrameHalf { time = PlayTime.time, serverTime = PhotonNetwork.Time - 0.25, groundPosition = Vector3.right * x, positions = new[] { Vector3.up * x }, rotations = new[] { Quaternion.identity } }).CompleteSerializeJob() }, new RaiseEventOptions());
+
+        [Fact]
+        public void FramesTravelBetweenPlayersAndMoveTheRemoteAvatar()
+        {
+            var spawn = new GameObject("Spawn") { tag = "Respawn" }.transform;
+            spawn.position = new Vector3(3f, 0f, 5f);
+            Synced();
+            var s = them.syncer;
+            Assert.Equal(spawn.position, s.currentTransformState.groundPosition);
+            Assert.False(me.syncer.SkaterObject.GetComponent<MeshRenderer>().enabled);
+
+            var sent = new System.Collections.Generic.List<object[]>();
+            PhotonNetwork.OthersReceived += e => sent.Add((object[])e.CustomData);
+            Transform local = MultiplayerManager.Instance.playerGameplayReference.root;
+            for (int i = 0; i < 60; i++)
+            {
+                local.position = Vector3.right * i;
+                Frames();
+            }
+            Assert.Equal(10, sent.Select(c => ReplayPlayerFrameHalfJobified.DeserializeJobified((byte[])c[3], 0).frame.groundPosition).Distinct().Count());
+            Assert.Equal((me.photonView.ViewID, (byte)State.GamePlay, 10f), ((int)sent[9][0], (byte)sent[9][1], (float)sent[9][2]));
+
+            RaiseFrame(s, s.photonView.ViewID + 1, 0f);
+            Assert.Equal(0, s.GetFramesCount());
+            for (int i = 0; i < 10; i++)
+            {
+                RaiseFrame(s, s.photonView.ViewID, i);
+                Frames(6);
+            }
+            Frames(3);
+            Assert.Equal(State.GamePlay, s.currentStateEnum);
+            Transform bone = s.transformReference.transforms[0];
+            Assert.Equal((7.5f, 7.5f), (MathF.Round(bone.position.x, 2), MathF.Round(bone.position.y, 2)));
+            Frames(61);
+            Assert.Equal("rr--", string.Concat(them.GetComponentInChildren<SignalController>().signalCubes.Select(c => c.sharedMaterial.name)));
+        }
+
+        [Fact]
+        public void NewcomerGetsTheFrameOfAnIdlePlayerAtOnce()
+        {
+            Synced();
+            int sent = 0;
+            PhotonNetwork.OthersReceived += e => sent++;
+            GameStateMachine.Instance.RequestTransitionTo(typeof(MapEditorGameState));
+            Frames();
+            Assert.Equal(1, sent);
+            PhotonNetwork.AddRemotePlayer("Third");
+            Frames();
+            Assert.Equal((2, false), (sent, me.forceTransformUpdate));
         }
     }
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 namespace SkaterXL.Data
 {
 	// A frame whose bytes are written on a worker thread. Layout: int total length, float time, double server time,
-	// int transform count, then per transform position xyz and rotation xyzw as halves.
+	// int transform count, ground position xyz and rotation xyzw, pin xyz, camera state (as ByteUtility), then per
+	// transform position xyz and rotation xyzw as halves.
 	public class ReplayPlayerFrameHalfJobified
 	{
 		public ReplayPlayerFrameHalf frame;
@@ -15,7 +16,7 @@ namespace SkaterXL.Data
 		public ReplayPlayerFrameHalfJobified(ReplayPlayerFrameHalf frame)
 		{
 			this.frame = frame;
-			dataLength = 20 + frame.positions.Length * 14;
+			dataLength = 92 + frame.positions.Length * 14;
 			serializeJob = Task.Run(() => Serialize(frame, dataLength));
 		}
 
@@ -36,6 +37,13 @@ namespace SkaterXL.Data
 			Write(data, ref o, BitConverter.GetBytes(frame.time));
 			Write(data, ref o, BitConverter.GetBytes(frame.serverTime));
 			Write(data, ref o, BitConverter.GetBytes(frame.positions.Length));
+			Vector3 g = frame.groundPosition, pin = frame.pinPosition;
+			Quaternion gr = frame.groundRotation;
+			foreach (float v in new[] { g.x, g.y, g.z, gr.x, gr.y, gr.z, gr.w, pin.x, pin.y, pin.z })
+			{
+				Write(data, ref o, BitConverter.GetBytes(v));
+			}
+			Write(data, ref o, ByteUtility.GetBytes(frame.camera));
 			for (int i = 0; i < frame.positions.Length; i++)
 			{
 				Vector3 p = frame.positions[i];
@@ -64,6 +72,12 @@ namespace SkaterXL.Data
 			frame.positions = new Vector3[count];
 			frame.rotations = new Quaternion[count];
 			int o = offset + 20;
+			float F(int k) => BitConverter.ToSingle(data, o + k * 4);
+			frame.groundPosition = new Vector3(F(0), F(1), F(2));
+			frame.groundRotation = new Quaternion(F(3), F(4), F(5), F(6));
+			frame.pinPosition = new Vector3(F(7), F(8), F(9));
+			o += 40;
+			frame.camera = ByteUtility.ReadCameraState(data, ref o);
 			for (int i = 0; i < count; i++, o += 14)
 			{
 				float H(int k) => (float)BitConverter.ToHalf(data, o + k * 2);
