@@ -162,7 +162,15 @@ public class MultiplayerChatManager : MonoBehaviourPunCallbacks, IListViewDataSo
     }
     void CheckForWheelOpenInput()
     {
-        
+        int[] actions = { RewiredConsts.Action.DpadUp, RewiredConsts.Action.DpadDown, RewiredConsts.Action.DpadLeft, RewiredConsts.Action.DpadRight };
+        for (int i = 0; i < actions.Length; i++)
+        {
+            if (RewiredInput.PrimaryPlayer.GetButtonDown(actions[i]))
+            {
+                OpenChatWheel(i);
+                return;
+            }
+        }
     }
 
     void OpenChatWheel(int i)

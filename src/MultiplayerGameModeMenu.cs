@@ -160,10 +160,17 @@ public class MultiplayerGameModeMenu : MonoBehaviour, IListViewDataSource
 
 	public async void StartGame()
 	{
+		if (selectedGameMode == null)
+		{
+			return;
+		}
+		GameplayEvents.GameModeInstance.Current = new GameplayEvents.GameModeInstance { gameMode = selectedGameMode, settings = showedSettings };
+		Back();
 	}
 
 	public void AbortGame()
 	{
+		GameplayEvents.GameModeInstance.Current = null;
 	}
 
 	public void Back()

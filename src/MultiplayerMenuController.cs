@@ -89,7 +89,12 @@ public class MultiplayerMenuController : MonoBehaviourPunCallbacks
 
     public void ViewGameModeMenu()
     {
-
+        mainMenu.gameObject.SetActive(false);
+        roomList.gameObject.SetActive(false);
+        roomInfo.gameObject.SetActive(false);
+        playerListMenu.gameObject.SetActive(false);
+        playerInfoMenu.gameObject.SetActive(false);
+        gameModeMenu.gameObject.SetActive(true);
     }
 
     public void HideRoomInfo()

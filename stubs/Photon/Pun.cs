@@ -6,11 +6,15 @@ namespace Photon.Pun
 {
     public class PhotonView : MonoBehaviour
     {
-        public int OwnerActorNr { get; internal set; }
+        private int ownerActorNr;
+        private Player owner;
+
+        public int OwnerActorNr { get => ownerActorNr; internal set => (ownerActorNr, owner) = (value, PhotonNetwork.CurrentRoom?.GetPlayer(value)); }
         internal int InstantiationId;
 
+        // Kept until the view is destroyed, also after its player left the room.
         public Player Owner => PhotonNetwork.CurrentRoom == null ? null
-            : OwnerActorNr == 0 ? PhotonNetwork.MasterClient : PhotonNetwork.CurrentRoom.GetPlayer(OwnerActorNr);
+            : OwnerActorNr == 0 ? PhotonNetwork.MasterClient : owner;
 
         public bool IsMine => OwnerActorNr == 0 ? !PhotonNetwork.InRoom || PhotonNetwork.IsMasterClient : OwnerActorNr == PhotonNetwork.LocalPlayer.ActorNumber;
         public bool AmOwner => IsMine;

@@ -269,10 +269,11 @@ namespace UnityEngine
                 if (mb.m_onEnabled && !mb.m_started && !mb.m_destroyed) { mb.m_started = true; Send(mb, "Start"); }
         }
 
+        // Like Unity, a behaviour enabled during the pass is first called in the next pass.
         static void SendUpdate(string message)
         {
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-                if (mb.m_onEnabled && mb.m_started && !mb.m_destroyed) Send(mb, message);
+            foreach (MonoBehaviour mb in s_behaviours.Where(b => b.m_onEnabled && b.m_started).ToArray())
+                if (mb.m_onEnabled && !mb.m_destroyed) Send(mb, message);
         }
 
         internal static void RunFrame(float dt)

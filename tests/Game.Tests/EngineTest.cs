@@ -29,6 +29,7 @@ namespace Game.Tests
             typeof(GameStateMachine).GetField(nameof(GameStateMachine.OnInitialized), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             SettingsManager.UGCRestriction = false;
             SettingsManager.MPRestriction = false;
+            GameplayEvents.GameModeInstance.Current = null;
         }
 
         protected static T Add<T>(string name = null, GameObject parent = null) where T : Component

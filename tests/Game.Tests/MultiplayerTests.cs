@@ -196,6 +196,30 @@ namespace Game.Tests
             Assert.Equal(new[] { 960, 0, 30, 120, 960 }, Bubbles.Select(b => (int)MathF.Round((b.endTime - Time.unscaledTime) * 64f)));
         }
 
+        [Fact]
+        public void DpadOpensChatWheelAndNextPressSendsItsMessage()
+        {
+            Chat();
+            var wheel = chat.dpadController;
+            VariableGraphic G()
+            {
+                var g = Add<VariableGraphic>(parent: wheel.gameObject);
+                g.text = Text(g.gameObject, "Text");
+                return g;
+            }
+            (wheel.graphicUp, wheel.graphicDown, wheel.graphicLeft, wheel.graphicRight) = (G(), G(), G(), G());
+            wheel.gameObject.SetActive(false);
+            Rewired.Joystick pad = Rewired.ReInput.controllers.GetJoystick(0);
+            pad.TapButton(RewiredConsts.Action.DpadUp);
+            Frames();
+            Assert.Equal("Yes", wheel.graphicDown.text.text);
+
+            pad.TapButton(RewiredConsts.Action.DpadDown);
+            Frames(2);
+            Assert.Equal(new[] { "Me Yes" }, Rows(chat.listView));
+            Assert.Equal(new[] { "Me Yes" }, Said);
+        }
+
         MultiplayerMenuController Menus()
         {
             Room();
@@ -312,7 +336,8 @@ namespace Game.Tests
         {
             var menu = Menus();
             var modes = menu.gameModeMenu;
-            modes.gameObject.SetActive(true);
+            menu.ViewGameModeMenu();
+            Assert.Equal("GameModeMenu", Shown(menu));
             Assert.Equal(new[] { "Free Skate" }, Rows(modes.gameModeListView));
             Assert.Equal("Select a Game-Mode", modes.gameModeListView.HeaderView.label.text);
 
@@ -326,6 +351,27 @@ namespace Game.Tests
             Assert.Equal((true, false, false), Areas());
             Cancel();
             Assert.Equal("MainMenu", Shown(menu));
+        }
+
+        [Fact]
+        public void StartedGameModeRunsAndRefusesMarkers()
+        {
+            var menu = Menus();
+            var modes = menu.gameModeMenu;
+            menu.ViewGameModeMenu();
+            Select(modes.gameModeListView, 0);
+            Rewired.ReInput.controllers.GetJoystick(0).TapButton(RewiredConsts.Action.Start);
+            Frames();
+            var game = GameplayEvents.GameModeInstance.Current;
+            Assert.Equal(("Free Skate", "MainMenu"), (game.gameMode.Name, Shown(menu)));
+            Assert.Same(modes.settingItems[0].field, game.settings.fields[0]);
+            var chatObject = new GameObject("Chat");
+            chatObject.SetActive(false);
+            chatObject.AddComponent<MultiplayerChatManager>().PlaceMarker(0);
+            Assert.Equal("Can't place Marker while in GameMode", MessageSystem.queue.Last().message);
+
+            modes.AbortGame();
+            Assert.Null(GameplayEvents.GameModeInstance.Current);
         }
 
         static Material M(string name) => new Material((Shader)null) { name = name };
