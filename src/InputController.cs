@@ -27,7 +27,9 @@ public class InputController : MonoBehaviour
 	// Reads the controller and hands it to the riding state; the stick display follows while not frozen.
 	private void Update()
 	{
-		if (player == null || !controlsActive)
+		// The tutorial swallows the riding actions, so its sticks are read and shown while controls are off.
+		PlayerState_Riding riding = PlayerController.Instance.playerSM?.Riding;
+		if (player == null || (!controlsActive && !(riding is PlayerState_Tutorial)))
 		{
 			return;
 		}
@@ -37,8 +39,7 @@ public class InputController : MonoBehaviour
 		{
 			tutControllerUI.ShowSticks(leftStick.rawInput, rightStick.rawInput);
 		}
-		PlayerState_Riding riding = PlayerController.Instance.playerSM?.Riding;
-		if (riding == null)
+		if (riding == null || !controlsActive)
 		{
 			return;
 		}

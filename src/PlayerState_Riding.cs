@@ -22,6 +22,11 @@ public class PlayerState_Riding : FSMHelper.BaseFSMState
 	public override void Enter()
 	{
 		Player.currentStateEnum = PlayerController.CurrentState.Riding;
+		// The tutorial's constructor sets the turn multiplier to 0; any other riding state turns again.
+		if (!(this is PlayerState_Tutorial))
+		{
+			Player.SetTurnMultiplier(1f);
+		}
 	}
 
 	public override void Update()
@@ -31,6 +36,16 @@ public class PlayerState_Riding : FSMHelper.BaseFSMState
 		SetupCheck(input.leftStick, input.rightStick);
 		PumpingCheck(input.leftStick, input.rightStick);
 		Player.cameraController.SetCameraSide(Player.GetBoardBackwards());
+	}
+
+	// As off the board: the animations are reset and riding starts afresh at the spawn point.
+	public override void OnRespawn()
+	{
+		Player.ResetAllAnimations();
+		Player.AnimGrindTransition(false);
+		Player.AnimOllieTransition(false);
+		Player.AnimSetupTransition(false);
+		DoTransition(typeof(PlayerState_Riding));
 	}
 
 	public override void OnTutorialEnter()

@@ -14,6 +14,10 @@ namespace GameManagement
 			StateMachine.SemiTransparentLayer.SetActive(false);
 			StateMachine.PlayObject.SetActive(true);
 			PlayerController.Instance.EnableGameplay();
+			if (PlayerController.Instance.playerSM?.CurrentState is PlayerState_Tutorial)
+			{
+				PlayerController.Instance.respawn.DoRespawn();
+			}
 		}
 
 		public override void OnExit(GameState nextState)

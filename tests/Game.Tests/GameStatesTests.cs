@@ -171,12 +171,22 @@ namespace Game.Tests
             Assert.True(SceneManager.GetSceneByName(sm.FeetControlTutorialScene).isLoaded);
             Assert.Same(TutorialManager.Instance.footControlTutorial.tutorialControllerUI, input.tutControllerUI);
             Assert.True(sm.PlayObject.activeSelf);
+            pad.SetAxis(RewiredConsts.Action.LeftStickX, 1f);
+            Frames();
+            Assert.Equal(new Vector2(20f, 0f), input.tutControllerUI.leftStick.anchoredPosition);
             sm.RequestPauseState();
             Assert.Same(own, input.tutControllerUI);
             Assert.False(sm.FeetControlTutorialObject.activeSelf);
             Assert.False(NotificationManager.Instance.Hidden);
             sm.RequestPreviousState();
             Assert.IsType<PlayState>(sm.CurrentState);
+            var player = PlayerController.Instance;
+            Assert.IsType<PlayerState_Riding>(player.playerSM.CurrentState);
+            pad.SetAxis(RewiredConsts.Action.LeftStickX, 0f);
+            pad.SetAxis(RewiredConsts.Action.RT, 1f);
+            Press(RewiredConsts.Action.A);
+            Assert.Equal(player.pushForce, player.skaterController.skaterRigidbody.velocity.z, 3);
+            Assert.True(player.skaterController.skaterTransform.forward.x > 0f);
         }
 
         [Fact]
