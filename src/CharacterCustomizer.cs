@@ -27,6 +27,10 @@ public class CharacterCustomizer : MonoBehaviour
 	// A new piece replaces every worn piece it blocks, is shown and starts loading.
 	public void EquipGear(GearObject gear)
 	{
+		if (gear.State == GearObjectState.Failed)
+		{
+			return;
+		}
 		foreach (GearObject blocked in equippedGear.Where(g => gear.Blocks(g)).ToList())
 		{
 			blocked.Dispose();

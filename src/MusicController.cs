@@ -14,6 +14,10 @@ public class MusicController : MonoBehaviourSingleton<MusicController>
 
 	public void PlayGameMusic()
 	{
+		if (StartedMusic)
+		{
+			return;
+		}
 		StartedMusic = true;
 		gameMusicSource.Play();
 		Debug.Log("Playing game music");

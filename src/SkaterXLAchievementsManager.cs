@@ -116,6 +116,7 @@ public class SkaterXLAchievementsManager : MonoBehaviour
 
 	void OnDestroy()
 	{
+		AchievementsManager.OnAchievementCompleted -= OnAchievementCompleted;
 		MonoBehaviourSingleton<EventManager>.Instance.onGPEvent -= OnGPEvent;
 		MonoBehaviourSingleton<TrickManager>.Instance.onComboEnded -= OnTrickCombo;
 		MonoBehaviourSingleton<TrickManager>.Instance.onLineUpdate -= OnTrickLineUpdate;

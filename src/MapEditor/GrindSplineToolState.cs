@@ -210,6 +210,7 @@ namespace MapEditor
 
             if (didMove)
                 CheckRaycasts();
+            didMove &= this.RBPressed;
 
             if (selectedSpline == null && this.screenRayDidHit)
             {
@@ -607,7 +608,7 @@ namespace MapEditor
             float rotY = this.rightStick.x * this.rotateSpeed * SpeedFactor * Time.unscaledDeltaTime;
             float rotX = -this.rightStick.y * this.rotateSpeed * SpeedFactor * Time.unscaledDeltaTime;
 
-            didMove = !(Mathf.Approximately(0, moveVec.magnitude) && Mathf.Approximately(0, rotX) && Mathf.Approximately(0, rotY));
+            didMove |= !(Mathf.Approximately(0, moveVec.magnitude) && Mathf.Approximately(0, rotX) && Mathf.Approximately(0, rotY));
 
             this.virtualCamera.transform.position += moveVec;
             // Yaw is applied in world space and pitch in local space, so the camera never rolls.

@@ -121,10 +121,10 @@ namespace ReplayEditor
         public TripodCameraKeyFrame(Transform cameraTransform, float yOffset, float fov, float t)
         {
             this.position = cameraTransform.position;
+            this.focusOffsetY = yOffset;
             this.rotation = Quaternion.LookRotation(MonoBehaviourSingleton<ReplayEditorController>.Instance.cameraController.OrbitCenter.position + this.focusOffsetY * Vector3.up - this.position, Vector3.up);
             this.time = t;
             this.fov = fov;
-            this.focusOffsetY = yOffset;
         }
 
         public TripodCameraKeyFrame(Vector3 pos, Quaternion rot, float yOffset, float fov, float t)

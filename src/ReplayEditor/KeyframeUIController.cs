@@ -21,9 +21,9 @@ namespace ReplayEditor
                 if (i < keyframeSliders.Count)
                 {
                     var slider = keyframeSliders[i];
-                    slider.value = kf.time;
                     slider.minValue = MonoBehaviourSingleton<ReplayEditorController>.Instance.playbackController.ClipStartTime;
                     slider.maxValue = MonoBehaviourSingleton<ReplayEditorController>.Instance.playbackController.ClipEndTime;
+                    slider.value = kf.time;
                 }
                 else
                 {

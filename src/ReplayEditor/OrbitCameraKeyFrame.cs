@@ -1,4 +1,5 @@
 using System;
+using Cinemachine;
 using UnityEngine;
 
 namespace ReplayEditor
@@ -35,6 +36,14 @@ namespace ReplayEditor
             cameraCurve.orbitCamCurve.InsertCurveKey(1, time);
             cameraCurve.tripodCamCurve.InsertCurveKey(0, time);
             cameraCurve.CalculateCurveControlPoints();
+        }
+
+        public override void ApplyTo(CinemachineVirtualCamera camera)
+        {
+            Vector3 focus = Focus(focusOffsetY);
+            camera.transform.position = focus + radialPos;
+            camera.transform.rotation = Quaternion.LookRotation(-radialPos, Vector3.up);
+            camera.m_Lens.FieldOfView = fov;
         }
 
         // Orbits the current focus point: the camera sits radius units behind the interpolated orientation.

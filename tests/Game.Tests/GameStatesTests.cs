@@ -81,8 +81,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "PlayState>PauseState", "PauseState>PlayState" }, changes);
             Assert.Equal(new[] { sm.GetComponentInChildren<PauseState>(), sm.CurrentState }, entered);
             Assert.False(MusicController.StartedMusic);
+            int plays = 0;
+            Application.logMessageReceived += (m, s, t) => plays += m == "Playing game music" ? 1 : 0;
+            Press(RewiredConsts.Action.Start);
+            Press(RewiredConsts.Action.Start);
             Frames(250);
-            Assert.True(MusicController.StartedMusic);
+            Assert.Equal(1, plays);
         }
 
         [Fact]

@@ -158,6 +158,9 @@ namespace Game.Tests
         {
             Customizer();
             var cape = Cloth("Cape");
+            c.EquipGear(Cloth("Shirt"));
+            c.EquipGear(cape);
+            Assert.DoesNotContain(cape, c.equippedGear);
             cape.Load();
             Assert.Equal(GearObjectState.Failed, cape.State);
             Assert.Equal(GearObjectState.Failed, new CharacterBodyObject(new CharacterBodyInfo { type = "Alien" }, c).State);

@@ -182,7 +182,6 @@ namespace Game.Tests
         public void GrindToolBuildsSplineAlongBoxEdge()
         {
             Scene();
-            Nudge();
             Tap(Action.A);
             Move(1f);
             Tap(Action.A);

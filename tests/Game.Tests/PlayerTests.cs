@@ -301,6 +301,9 @@ namespace Game.Tests
             Combo(true, Grind(0.3f), Flip(0, 0, false), Grind(0.3f));
             Combo(true, Flip(-1, 720), Flip(2, -1080));
             Assert.Empty(completed);
+            Object.Destroy(SkaterXLAchievementsManager.Instance.gameObject);
+            Frames();
+            Add<SkaterXLAchievementsManager>();
             Combo(true, Flip(1));
             Combo(true, Flip(-1, -900), Grind(0.3f));
             Combo(true, Grind(1f), Flip(0), Grind(1f));

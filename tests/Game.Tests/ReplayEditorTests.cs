@@ -62,6 +62,7 @@ namespace Game.Tests
             Assert.Equal(text, mode.Text());
 
             centre.position = new Vector3(-2f, 1f, 0f);
+            var vcam = Add<Cinemachine.CinemachineVirtualCamera>();
             foreach (KeyFrame key in keys)
             {
                 var offset = Vector3.up * (0.5f + key.time);
@@ -71,7 +72,20 @@ namespace Game.Tests
                 Near(position, r.position);
                 Near(mode == CameraMode.Tripod ? Quaternion.LookRotation(centre.position + offset - position, Vector3.up) : key.rotation, r.rotation);
                 Assert.Equal(key.fov, r.fov, 3);
+                key.ApplyTo(vcam);
+                Near(r.position, vcam.transform.position);
+                Near(r.rotation, vcam.transform.rotation);
+                Assert.Equal(key.fov, vcam.m_Lens.FieldOfView, 3);
             }
+        }
+
+        [Fact]
+        public void TripodKeyFromCameraAimsAtRaisedCentre()
+        {
+            Editor().cameraController.OrbitCenter.position = Vector3.right;
+            var cam = new GameObject("Camera").transform;
+            cam.position = new Vector3(1f, 0f, -4f);
+            Near(Quaternion.LookRotation(new Vector3(0f, 2f, 4f)), new TripodCameraKeyFrame(cam, 2f, 60f, 1f).rotation);
         }
 
         [Fact]
@@ -107,7 +121,7 @@ namespace Game.Tests
         [Fact]
         public void KeyframeSlidersAreReusedAddedAndTrimmed()
         {
-            Editor(1f, 5f);
+            var clip = Editor(2f, 8f).playbackController;
             var ui = Add<KeyframeUIController>();
             ui.prefab = EngineHost.CreatePrefab("Keyframe Mark").AddComponent<Slider>();
             ui.keyframeSliders = new List<Slider>();
@@ -115,9 +129,10 @@ namespace Game.Tests
 
             ui.UpdateKeyframes(Keys(2f, 3f));
             Slider first = ui.keyframeSliders[0];
-            ui.UpdateKeyframes(Keys(4f, 0.5f, 9f));
+            (clip.ClipStartTime, clip.ClipEndTime) = (10f, 30f);
+            ui.UpdateKeyframes(Keys(25f, 0.5f, 40f));
             Assert.Same(first, ui.keyframeSliders[0]);
-            Assert.Equal(new[] { 4f, 1f, 5f }, ui.keyframeSliders.Select(s => s.value));
+            Assert.Equal(new[] { 25f, 10f, 30f }, ui.keyframeSliders.Select(s => s.value));
 
             ui.UpdateKeyframes(Keys(2f));
             Frames();
