@@ -99,7 +99,9 @@ public static class Program
 	static GameObject InputManager()
 	{
 		GameObject prefab = EngineHost.CreatePrefab("Rewired Input Manager");
-		Add<EventSystem>(prefab, "EventSystem").gameObject.AddComponent<RewiredStandaloneInputModule>();
+		var module = Add<EventSystem>(prefab, "EventSystem").gameObject.AddComponent<RewiredStandaloneInputModule>();
+		(module.horizontalAxis, module.verticalAxis) = (nameof(RewiredConsts.Action.Horizontal), nameof(RewiredConsts.Action.Vertical));
+		(module.submitButton, module.cancelButton) = (nameof(RewiredConsts.Action.A), nameof(RewiredConsts.Action.B));
 		prefab.AddComponent<ControllerConnectionHandler>().m_ShowDisconnectScreen = Child(prefab, "Disconnect Screen", false);
 		return prefab;
 	}

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
-        internal bool m_asset;
         internal bool m_dontDestroyOnLoad;
         internal bool m_dying;
         internal string m_tag = "Untagged";

@@ -15,6 +15,7 @@ namespace UnityEngine
         internal int m_id = --s_nextId;
         internal void NewId() { m_id = --s_nextId; }
         internal bool m_destroyed;
+        internal bool m_asset;
         string m_name = "";
 
         public string name
@@ -49,7 +50,13 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) PlayerLoop.ScheduleDestroy(obj, t); }
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            GameObject go = obj as GameObject ?? (obj as Component)?.m_gameObject;
+            if ((go != null ? go.transform.root.gameObject : obj).m_asset) Debug.LogError("Destroying assets is not permitted to avoid data loss.\nIf you really want to remove an asset use DestroyImmediate (theObject, true);");
+            else PlayerLoop.ScheduleDestroy(obj, t);
+        }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) PlayerLoop.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)

@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
-        public static void Add(string path, Object asset) { s_assets[path] = asset; }
+        public static void Add(string path, Object asset) { s_assets[path] = asset; asset.m_asset = true; }
 
         public static Object Load(string path) => s_assets.TryGetValue(path, out Object o) && o ? o : null;
         public static Object Load(string path, Type type) { Object o = Load(path); return o != null && type.IsInstanceOfType(o) ? o : null; }

@@ -228,10 +228,17 @@ namespace Game.Tests
         public void GriptapeWithoutTextureChangesKeepsBaseMaterial()
         {
             Customizer();
-            var grip = Loaded(new GripTapeObject(new BoardGearInfo { type = "Griptape" }, c));
-            Assert.Same(gripBase, grip.material);
-            Assert.Same(gripBase, c.deckParent.GetComponent<Renderer>().sharedMaterials[0]);
-            Assert.Empty(grip.instantiatedMaterials);
+            for (int i = 0; i < 3; i++)
+            {
+                var grip = new GripTapeObject(new BoardGearInfo { type = "Griptape" }, c);
+                c.EquipGear(grip);
+                Until(() => !grip.IsLoading);
+                Assert.Same(gripBase, grip.material);
+                Assert.Same(gripBase, c.deckParent.GetComponent<Renderer>().sharedMaterials[0]);
+                Assert.Empty(grip.instantiatedMaterials);
+                grip.Dispose();
+                Frames();
+            }
         }
 
         static MaterialController Controller(params Material[] materials)

@@ -293,7 +293,7 @@ namespace Game.Tests
                 Add<Volume>().profile = profile;
                 return profile.components[0] as Exposure;
             }).ToArray();
-            Add<Volume>().profile = ScriptableObject.CreateInstance<VolumeProfile>();
+            Add<Volume>();
             var brain = Add<CinemachineBrain>();
             brain.m_CameraCutEvent.AddListener(brain.gameObject.AddComponent<CinemachineExposureFix>().OnCameraCut);
             void Is(params AdaptationMode[] m) => Assert.Equal(m, modes.Select(e => e.adaptationMode.value));

@@ -87,6 +87,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PadSubmitsSelectedUIInStartScene()
+        {
+            Joystick pad = Program.Boot();
+            var toggle = Add<UnityEngine.UI.Toggle>();
+            EventSystem.current.SetSelectedGameObject(toggle.gameObject);
+            pad.TapButton(Action.A);
+            Frames(2);
+            Assert.True(toggle.isOn);
+        }
+
+        [Fact]
         public void SecondSpawnOnlyLogs()
         {
             Program.Boot();

@@ -35,6 +35,7 @@ namespace UnityEngine.AddressableAssets
         public static void Add(object key, Object asset)
         {
             s_Assets[key] = asset;
+            asset.m_asset = true;
         }
 
         public static void ResetStandIn()

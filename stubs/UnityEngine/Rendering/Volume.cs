@@ -6,11 +6,26 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         public VolumeProfile sharedProfile;
+        private VolumeProfile m_InternalProfile;
 
         public VolumeProfile profile
         {
-            get { return sharedProfile; }
-            set { sharedProfile = value; }
+            get
+            {
+                if (m_InternalProfile == null)
+                {
+                    m_InternalProfile = ScriptableObject.CreateInstance<VolumeProfile>();
+                    if (sharedProfile != null)
+                    {
+                        foreach (VolumeComponent component in sharedProfile.components)
+                        {
+                            m_InternalProfile.components.Add(Instantiate(component));
+                        }
+                    }
+                }
+                return m_InternalProfile;
+            }
+            set { m_InternalProfile = value; }
         }
     }
 
