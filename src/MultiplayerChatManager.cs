@@ -134,7 +134,7 @@ public class MultiplayerChatManager : MonoBehaviourPunCallbacks, IListViewDataSo
                         CloseChatWheel();
                     }
                 }
-                else
+                else if (!HasWheelClosedRecently)
                 {
                     CheckForWheelOpenInput();
                 }

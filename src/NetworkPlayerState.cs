@@ -47,13 +47,13 @@ public abstract class NetworkPlayerState : MonoBehaviour
 		{
 			Send();
 		}
-		else
+		else if (frameInterpolator.Count > 0)
 		{
 			Play();
 		}
 	}
 
-	async void Send()
+	public async void Send()
 	{
 		NetworkPlayerController player = syncer.player;
 		if (!PhotonNetwork.InRoom || (Time.unscaledTime < nextSendTime && !player.forceTransformUpdate))

@@ -150,6 +150,11 @@ public class NetworkPlayerSyncer : MonoBehaviourPunCallbacks, IPunRPCReceiver
     {
         if (photonView.AmOwner)
         {
+            // A forced push with no current state goes out once as the gameplay state.
+            if (currentState == null && player.forceTransformUpdate)
+            {
+                gameplayState.Send();
+            }
             return;
         }
 

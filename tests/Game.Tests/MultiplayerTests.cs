@@ -80,7 +80,8 @@ namespace Game.Tests
             go.SetActive(false);
             chat = go.AddComponent<MultiplayerChatManager>();
             chat.chatListCanvas = Child(go, "List");
-            chat.dpadController = Add<DpadWheelController>(parent: go);
+            // Outside the manager's object, the wheel wakes and updates before the manager.
+            chat.dpadController = Add<DpadWheelController>();
             chat.listView = List(chat.chatListCanvas);
             chat.speechBubblePrefab = new AssetReferenceGameObject("bubble");
             (chat.damping, chat.abForceFactor) = (5f, 500f);
@@ -218,6 +219,11 @@ namespace Game.Tests
             Frames(2);
             Assert.Equal(new[] { "Me Yes" }, Rows(chat.listView));
             Assert.Equal(new[] { "Me Yes" }, Said);
+            Assert.False(chat.IsWheelOpen);
+            Frames(12);
+            pad.TapButton(RewiredConsts.Action.DpadLeft);
+            Frames();
+            Assert.True(chat.IsWheelOpen);
         }
 
         MultiplayerMenuController Menus()
@@ -565,6 +571,13 @@ namespace Game.Tests
             Assert.Equal((7.5f, 7.5f), (MathF.Round(bone.position.x, 2), MathF.Round(bone.position.y, 2)));
             Frames(61);
             Assert.Equal("rr--", string.Concat(them.GetComponentInChildren<SignalController>().signalCubes.Select(c => c.sharedMaterial.name)));
+
+            // Left within a frame, before the avatars' updates; they go at its end.
+            var logs = new System.Collections.Generic.List<LogType>();
+            Application.logMessageReceived += (m, trace, type) => logs.Add(type);
+            System.Threading.SynchronizationContext.Current.Post(_ => PhotonNetwork.LeaveRoom(), null);
+            Frames();
+            Assert.Equal((true, 0), (me == null, logs.Count(t => t == LogType.Exception)));
         }
 
         [Fact]
@@ -579,6 +592,19 @@ namespace Game.Tests
             PhotonNetwork.AddRemotePlayer("Third");
             Frames();
             Assert.Equal((2, false), (sent, me.forceTransformUpdate));
+
+            object[] frame = null;
+            PhotonNetwork.OthersReceived += e => frame = (object[])e.CustomData;
+            GameStateMachine.Instance.RequestTransitionTo(typeof(PauseState));
+            MultiplayerManager.Instance.playerGameplayReference.root.position = Vector3.one;
+            PhotonNetwork.AddRemotePlayer("Fourth");
+            Frames();
+            Assert.Equal((3, (byte)State.GamePlay), (sent, (byte)frame[1]));
+            // The newcomer's copy of this player, played by the other player's copy here.
+            frame[0] = them.photonView.ViewID;
+            PhotonNetwork.RaiseEventAs(other.ActorNumber, NetworkPlayerState.FrameEventCode, frame, new RaiseEventOptions());
+            Frames(2);
+            Assert.Equal((true, Vector3.one), (them.syncer.SkaterObject.activeSelf, them.syncer.SkaterObject.transform.position));
         }
     }
 }
