@@ -39,6 +39,8 @@ public class SaveManager : MonoBehaviourSingleton<SaveManager>
         {
             return null;
         }
+        // Like the engine's texture loads, it finishes in a later frame, never at once.
+        await Task.Yield();
         byte[] data = await File.ReadAllBytesAsync(path);
         Texture2D texture = new Texture2D(2, 2, format, mipChain);
         texture.name = Path.GetFileNameWithoutExtension(path);
