@@ -102,7 +102,7 @@ public class ControllerConnectionHandler : MonoBehaviour
       // both players to force re-fetching here.
       if (m_SystemPlayer.GetAnyButton() || newControllerGotPluggedIn || ShouldTrackJoysticksFromPlayer)
       {
-        IList<Joystick> l_SystemControllers = m_RewiredPlayer.controllers.Joysticks;
+        IList<Joystick> l_SystemControllers = m_SystemPlayer.controllers.Joysticks;
 
         for (int i = 0; i < l_SystemControllers.Count; i++)
         {

@@ -8,7 +8,7 @@ public class FixJointRestRotation : MonoBehaviour
 
 	private void Awake()
 	{
-		restRotation = base.transform.localRotation;
+		restRotation = lastRotation = base.transform.localRotation;
 	}
 
 	private void OnDisable()

@@ -68,6 +68,7 @@ public class FlagData : MonoBehaviour
         }
 
         _block.SetFloat(_baseBlendID, Mathf.Max(_blendValue_f1, _blendValue_f2));
+        _block.SetFloat(_offsetFrequencyID, offsetFrequency);
         GetComponent<Renderer>().SetPropertyBlock(_block);
 
     }

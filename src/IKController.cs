@@ -79,7 +79,7 @@ public class IKController : MonoBehaviour
     }
 
     /// <summary>
-    /// Knee aiming only blends in while grinding; elsewhere the clamp drops to 1 and the lerp to 0,
+    /// Knee aiming only blends in while grinding; elsewhere the clamp and the lerp drop to 0,
     /// so the knee target falls back to the plain guide direction.
     /// </summary>
     private void UpdateKneeTargets()
@@ -91,8 +91,8 @@ public class IKController : MonoBehaviour
         _kneeIkLerp = Mathf.MoveTowards(_kneeIkLerp, _kneeIkLerpTarget, Time.deltaTime * PlayerController.Instance.kneeIkRotationLerpSpeed);
 
         _kneeIkClampTarget = PlayerController.Instance.currentStateEnum == PlayerController.CurrentState.Grinding
-            ? 0f
-            : 1f;
+            ? 1f
+            : 0f;
 
         // The clamp eases at a fixed 3 per second, so after grinding ends the knee offset is
         // capped back over about a third of a second rather than cut at once.
@@ -114,8 +114,8 @@ public class IKController : MonoBehaviour
             _kneeIkRotationOffset = angle;
         }
 
-        // While grinding the clamp eases toward 0, so this cap pulls the knee offset back down as
-        // grinding continues; at a clamp of 0.4 a lerp of 0.9 is held to 0.4.
+        // After grinding the clamp eases toward 0, so this cap pulls the knee offset back down once
+        // grinding ends; at a clamp of 0.4 a lerp of 0.9 is held to 0.4.
         _kneeIkLerpOverride = Mathf.Clamp(_kneeIkLerpOverride, 0f, _kneeIkClamp);
 
         var lerpedVector = Vector3.Lerp(

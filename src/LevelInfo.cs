@@ -97,9 +97,9 @@ public class LevelInfo : IEquatable<LevelInfo>
 	public void LoadPreviewImage(Action<Texture2D> onPreviewLoaded)
 	{
 		this.onPreviewLoaded = onPreviewLoaded;
-		// Only the latest callback is kept; a running load is reused and only a faulted one
+		// Only the latest callback is kept; a running load is reused and a finished or faulted one
 		// restarted.
-		if (previewLoadingTask == null || previewLoadingTask.IsFaulted)
+		if (previewLoadingTask == null || previewLoadingTask.IsCompleted)
 		{
 			previewLoadingTask = LoadPreviewImageTask();
 		}

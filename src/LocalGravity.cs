@@ -20,6 +20,7 @@ public class LocalGravity : MonoBehaviour{
 
     void FixedUpdate(){
         foreach (Rigidbody rb in rigidbodies){
+            if (rb == null) continue;
             // Normalizing gives a constant pull of gravityForce at any distance; a body exactly at
             // this position gets no force.
             rb.AddForce((transform.position - rb.position).normalized * gravityForce);

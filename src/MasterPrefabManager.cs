@@ -170,7 +170,7 @@ public class MasterPrefabManager : MonoBehaviourSingleton<MasterPrefabManager>
 			{
 				// The title screen is dropped only after the world has finished spawning, so there
 				// is no frame with neither.
-				Destroy(TitleScreenInstance);
+				Addressables.ReleaseInstance(TitleScreenInstance);
 			}
 
             PlayerController.Instance.cameraController.MoveCameraTo(camPosition, camRotation);
@@ -194,7 +194,7 @@ public class MasterPrefabManager : MonoBehaviourSingleton<MasterPrefabManager>
         // The world is destroyed after the title screen is ready, avoiding an empty frame.
         if (MasterPrefabInstance != null)
         {
-            Destroy(MasterPrefabInstance);
+            Addressables.ReleaseInstance(MasterPrefabInstance);
         }
 	}
 

@@ -129,6 +129,7 @@ public class MaterialController : MonoBehaviour
 
 	public void SetMaterial(Material mat)
 	{
+		_ = originalMaterial;
 		targets.ForEach(delegate(TargetMaterialConfig tm)
 		{
 			tm.sharedMaterial = mat;
@@ -168,6 +169,7 @@ public class MaterialController : MonoBehaviour
 		{
 			return;
 		}
+		didChangeMaterial = false;
 		// Each distinct replaced material is collected once so no material is destroyed twice when
 		// several targets shared it.
 		List<Material> list = new List<Material>();

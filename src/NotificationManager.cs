@@ -77,6 +77,7 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 			NotificationRenderer.alpha = FadeOutCurve.Evaluate(0f);
 			NotificationLabel.alignment = currentNotification.alignment;
 			NotificationLabel.SetText(currentNotification.message);
+			NotificationLabel.color = currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
 
 			if(currentNotification.localize)
 			{
@@ -158,6 +159,9 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 			NotificationRenderer.alpha = FadeOutCurve.Evaluate(0f);
 			NotificationLabel.SetText(currentNotification.message);
 			NotificationLabel.alignment = currentNotification.alignment;
+			NotificationLabel.color = currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
+			NotificationLocalizer.enabled = currentNotification.localize;
+			if (currentNotification.localize) NotificationLocalizer.SetTerm(currentNotification.message);
 			return;
 		}
 
@@ -175,6 +179,9 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 				NotificationRenderer.alpha = FadeOutCurve.Evaluate(0f);
 				NotificationLabel.alignment = currentNotification.alignment;
 				NotificationLabel.SetText(currentNotification.message);
+				NotificationLabel.color = currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
+				NotificationLocalizer.enabled = currentNotification.localize;
+				if (currentNotification.localize) NotificationLocalizer.SetTerm(currentNotification.message);
 				
 				// Drops any queued copy with the same id so it does not show twice.
 				for(int i = 0; i < notificationQueue.Count; i++)

@@ -41,6 +41,7 @@ public class OutlineManager : MonoBehaviourSingleton<OutlineManager>
     /// </summary>
     public void AddOutlineTo(GameObject target, Color color, bool outlineCollider)
     {
+        outlinable.OutlineParameters.Color = color;
         // Collider proxies made by earlier calls are MeshRenderers too, so later calls pick them
         // up here.
         foreach (var meshRenderer in target.GetComponentsInChildren<MeshRenderer>(false))

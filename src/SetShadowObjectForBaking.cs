@@ -17,6 +17,7 @@ public class SetShadowObjectForBaking : MonoBehaviour
     {
         for (int i = 0; i < _ArrayGO.Length; i++)
         {
+                if (_ArrayGO[i] == null) continue;
 
                 if (_ShadowFake)
                 {

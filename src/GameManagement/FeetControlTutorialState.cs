@@ -23,15 +23,16 @@ namespace GameManagement
 			PlayerController.Instance.respawn.allowSettingSpawnPoint = false;
 			NotificationManager.Instance.Hidden = true;
 
-			// Setup that needs the tutorial scene runs in the load callback; the active controller
-			// UI is swapped for the tutorial's own and the original is kept for OnExit.
+			// Setup that needs the tutorial scene runs in the load callback, unless the state was
+			// left first; the active controller UI is swapped for the tutorial's own and the
+			// original is kept for OnExit.
+			previousControllerUI = PlayerController.Instance.inputController.tutControllerUI;
 			LevelManager.Instance.LoadSceneAdditive(GameStateMachine.Instance.FeetControlTutorialScene, () => {
+				if (GameStateMachine.Instance.CurrentState != this) return;
 				Time.timeScale = 1f;
 				PlayerController.Instance.respawn.FindSpawnPoint();
 				PlayerController.Instance.respawn.ForceTutorial();
 				PlayerController.Instance.EnableTestControllerUI(forceShow: true);
-
-				previousControllerUI = PlayerController.Instance.inputController.tutControllerUI;
 
 				PlayerController.Instance.inputController.tutControllerUI
 					= TutorialManager.Instance.footControlTutorial.tutorialControllerUI;
@@ -54,8 +55,6 @@ namespace GameManagement
             // Time stays frozen after leaving; the next state has to set timeScale itself.
             Time.timeScale = 0f;
 
-            // If OnExit runs before the scene callback, previousControllerUI may still be unset
-            // and this writes null.
             PlayerController.Instance.inputController.tutControllerUI = previousControllerUI;
 			PlayerController.Instance.EnableTestControllerUI(SettingsManager.Instance.DisplayController);
 

@@ -24,6 +24,12 @@ namespace EPOOutline
     public class Outlinable : MonoBehaviour
     {
         public List<OutlineTarget> OutlineTargets { get; } = new List<OutlineTarget>();
+        public OutlineProperties OutlineParameters { get; } = new OutlineProperties();
+
+        public class OutlineProperties
+        {
+            public Color Color { get; set; }
+        }
 
         public bool TryAddTarget(OutlineTarget target)
         {

@@ -169,6 +169,11 @@ namespace Game.Tests
             var input = PlayerController.Instance.inputController;
             var own = input.tutControllerUI;
             sm.RequestFeetControlTutorialState();
+            sm.RequestPauseState();
+            Frames(3);
+            Assert.Same(own, input.tutControllerUI);
+            sm.RequestPlayState();
+            sm.RequestFeetControlTutorialState();
             Assert.True(sm.FeetControlTutorialObject.activeSelf);
             Assert.True(NotificationManager.Instance.Hidden);
             Frames(3);

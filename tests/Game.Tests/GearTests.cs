@@ -276,6 +276,13 @@ namespace Game.Tests
             Assert.All(mc.GetComponent<Renderer>().sharedMaterials, m => Assert.Same(orig, m));
             Assert.True(changed == null);
             Assert.False(orig == null || second == null);
+            mc.ResetMaterial();
+            Frames();
+            Assert.False(orig == null);
+            mc = Controller(second);
+            mc.SetMaterial(changed = Mat(null));
+            mc.ResetMaterial();
+            Assert.Same(second, mc.GetComponent<Renderer>().sharedMaterial);
         }
 
         [Fact]
@@ -340,6 +347,10 @@ namespace Game.Tests
             level.LoadPreviewImage(t => shown = t);
             Until(() => shown != null);
             Assert.Equal(7, shown.GetPixels32()[0].r);
+            int calls = 0;
+            level.LoadPreviewImage(t => calls++);
+            level.LoadPreviewImage(t => calls++);
+            Assert.Equal(2, calls);
             Assert.Equal(level, new LevelInfo(map, true));
             Assert.NotEqual(level, new LevelInfo(map, false));
             level.UnloadPreviewImage();

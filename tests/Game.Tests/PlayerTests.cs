@@ -118,6 +118,10 @@ namespace Game.Tests
             ik.SetLeftSteezeWeight(1f);
             Frames(30);
             Near(new Vector3(0.3f, 0.9f, 0f), solver.leftFootEffector.position);
+            p.currentStateEnum = PlayerController.CurrentState.Grinding;
+            p.boardController.boardTransform.rotation = Quaternion.Euler(0f, 60f, 0f);
+            Frames(30);
+            Near(new Vector3(0.433f, 0.5f, 0.25f), p.skaterController.leftKneeTarget.position);
         }
 
         static (double, double) W(IKEffector e) => (System.Math.Round(e.positionWeight, 4), System.Math.Round(e.rotationWeight, 4));
@@ -225,6 +229,10 @@ namespace Game.Tests
             Near(Vector3.left, moon.velocity.normalized);
             Assert.Equal(Vector3.zero, p.skaterController.skaterRigidbody.velocity);
 
+            var bent = T("Bent");
+            bent.localRotation = Quaternion.Euler(0f, 90f, 0f);
+            bent.gameObject.AddComponent<FixJointRestRotation>();
+            Near(Vector3.right, bent.forward);
             var joint = Add<FixJointRestRotation>();
             joint.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
             joint.enabled = false;

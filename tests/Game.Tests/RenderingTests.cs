@@ -244,10 +244,12 @@ namespace Game.Tests
 
             var flag = Add<SkinnedMeshRenderer>("Flag");
             var data = flag.gameObject.AddComponent<FlagData>();
+            data.offsetFrequency = 3f;
             Frames(20);
             float f1 = 0.7f * Mathf.PerlinNoise(Time.time, 0f), f2 = 0.4f * Mathf.PerlinNoise(Time.time + 5f, 0f);
             Assert.Equal((f1 * 100f, f2 * 100f), (flag.GetBlendShapeWeight(0), flag.GetBlendShapeWeight(1)));
             Assert.Equal(Mathf.Max(f1, f2), Block(flag).GetFloat("_blendValue"));
+            Assert.Equal(3f, Block(flag).GetFloat("_offsetFrequency"));
             data.offsetFrequency = 2f;
             Call(data, "OnValidate");
             Assert.Equal(2f, Block(flag).GetFloat("_offsetFrequency"));
@@ -342,7 +344,8 @@ namespace Game.Tests
             other.sharedMesh = new Mesh();
             var otherRenderer = other.gameObject.AddComponent<MeshRenderer>();
 
-            m.OutlineOnly(target.gameObject);
+            m.OutlineOnly(target.gameObject, Color.red);
+            Assert.Equal(Color.red, m.outlinable.OutlineParameters.Color);
             Assert.Equal(new[] { 0, 1, 2 }, m.outlinable.OutlineTargets.Select(t => t.SubmeshIndex));
             Assert.All(m.outlinable.OutlineTargets, t => Assert.Same(target.gameObject, t.renderer.gameObject));
             Assert.Equal(new[] { true, true, true }, Pass(m));

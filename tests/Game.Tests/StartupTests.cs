@@ -161,6 +161,7 @@ namespace Game.Tests
         public void DisconnectShowsScreenAndPressingJoystickTakesOverAfterDelay()
         {
             Joystick lost = ReInput.ConnectJoystick("Pad 1"), pressing = ReInput.ConnectJoystick("Pad 2"), idle = ReInput.ConnectJoystick("Pad 3");
+            ReInput.players.GetPlayer(1).controllers.AddController(pressing, true);
             var (module, screen) = Handler();
             ReInput.DisconnectJoystick(lost);
             Frames(1);

@@ -17,6 +17,7 @@ namespace GUILayoutLib.Extensions
 
             Texture2D newTexture = new Texture2D(original.width, original.height);
             newTexture.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
+            newTexture.Apply();
 
             // Restores the caller's render target before the temporary texture is released.
             RenderTexture.active = previousActiveRT;
