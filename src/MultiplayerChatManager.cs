@@ -57,12 +57,13 @@ public class MultiplayerChatManager : MonoBehaviourPunCallbacks, IListViewDataSo
         base.OnEnable();
         wheelConfig = MultiplayerInteractionDatabase.Instance.defaultWheelConfig;
         // If another manager is already registered and sits in a loaded scene, this instance
-        // returns here and never hooks the list view or the wheel selection handler.
+        // destroys its object and never hooks the list view or the wheel selection handler.
         if (MonoBehaviourPunCallbacksSingleton<MultiplayerManager>.Instance.chatManager != null && MonoBehaviourPunCallbacksSingleton<MultiplayerManager>.Instance.chatManager != this)
         {
             if (MonoBehaviourPunCallbacksSingleton<MultiplayerManager>.Instance.chatManager.gameObject.scene.IsValid())
             {
                 Debug.LogError("Multiple ChatManagers!!! Destroying this one");
+                Destroy(gameObject);
                 return;
             }
         }

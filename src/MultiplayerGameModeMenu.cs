@@ -118,13 +118,14 @@ public class MultiplayerGameModeMenu : MonoBehaviour, IListViewDataSource
 
 	private void SelectGameMode(GameMode gameMode)
 	{
-		// Old items go before new ones are made; on the empty-settings return the array still
-		// holds these destroyed items.
+		// Old items go before new ones are made; the array is emptied so that the empty-settings
+		// return leaves no destroyed items in it.
 		GameModeSettingsItem[] array = settingItems;
 		foreach (GameModeSettingsItem gameModeSettingsItem in array)
 		{
 			UnityEngine.Object.Destroy(gameModeSettingsItem.gameObject);
 		}
+		settingItems = new GameModeSettingsItem[0];
 		showedSettings = gameMode.GetDefaultSettings();
 		if (showedSettings.fields.Count == 0)
 		{

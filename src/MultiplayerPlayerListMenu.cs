@@ -37,7 +37,12 @@ public class MultiplayerPlayerListMenu : MonoBehaviourPunCallbacks, IListViewDat
 
     public override void OnPlayerEnteredRoom(Player newPlayer)
     {
-        // Only entering players trigger a refresh here; players leaving do not.
+        // Players entering and players leaving both trigger a refresh.
+        UpdateList();
+    }
+
+    public override void OnPlayerLeftRoom(Player otherPlayer)
+    {
         UpdateList();
     }
 

@@ -131,6 +131,7 @@ namespace UnityEngine
         public Gradient colorGradient
         {
             get { return m_Gradient.Copy(); }
+            set { m_Gradient = value.Copy(); }
         }
 
         public Color startColor

@@ -100,9 +100,12 @@ namespace Game.Tests
         public void MessagesOfBothPlayersReachHistoryAndBubbles()
         {
             Chat();
+            var copy = UnityEngine.Object.Instantiate(chat.gameObject);
+            Frames();
             chat.messageDuration = 2f;
             Raise(other.ActorNumber, (ushort)1);
             Frames(2);
+            Assert.True(copy == null);
 
             Assert.Equal(new[] { "Other Yes" }, Said);
             Assert.Equal(new[] { "Other Yes" }, Rows(chat.listView));
@@ -287,7 +290,7 @@ namespace Game.Tests
         public void PlayerListOpensPlayerInfoThatFollowsBlocking()
         {
             var menu = Menus();
-            PhotonNetwork.AddRemotePlayer("Third");
+            var third = PhotonNetwork.AddRemotePlayer("Third");
             Assert.Equal("MainMenu", Shown(menu));
 
             menu.ViewPlayersMenu();
@@ -311,6 +314,8 @@ namespace Game.Tests
             Cancel();
             Assert.Equal("PlayerListMenu", Shown(menu));
             Assert.Equal(new[] { "Me (Master)", "[Blocked Player]", "Loading Player..." }, Rows(list));
+            PhotonNetwork.RemoveRemotePlayer(third);
+            Assert.Equal(new[] { "Me (Master)", "[Blocked Player]" }, Rows(list));
         }
 
         [Fact]
@@ -517,6 +522,9 @@ namespace Game.Tests
             var body = renderer.gameObject.AddComponent<PlayerColorRenderer>();
             var line = Add<LineRenderer>();
             line.startColor = new Color(1f, 1f, 1f, 0.5f);
+            var gradient = line.colorGradient;
+            gradient.colorKeys = new[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.blue, 0.5f), new GradientColorKey(Color.white, 1f) };
+            line.colorGradient = gradient;
             var trail = line.gameObject.AddComponent<PlayerColorLineRenderer>();
             foreach (var c in new Component[] { tmp, mesh, body, trail })
             {
@@ -528,6 +536,7 @@ namespace Game.Tests
             Assert.Equal("<color=#FF0000>Me</color>", text.text);
             Assert.Equal(("Me", Color.red), (mesh.GetComponent<TextMesh>().text, mesh.GetComponent<TextMesh>().color));
             Assert.Equal((Color.red, default(Color), new Color(1f, 0f, 0f, 0.5f)), (renderer.material.color, shared.color, line.startColor));
+            Assert.Equal(new Color(1f, 0f, 0f, 0.75f), line.colorGradient.Evaluate(0.5f));
 
             tmp.applyPlayerColor = false;
             tmp.SetName("You");
