@@ -352,6 +352,7 @@ namespace MapEditor
             else
             {
                 this.visualisationMF.gameObject.SetActive(false);
+                this.currentNode = null;
             }    
 
             // Reached when nothing valid was hit; drops any leftover preview node from the spline
@@ -429,7 +430,7 @@ namespace MapEditor
                 }
 
                 //Check if the -Point is in the same direction as the currentNode
-                if (index == this.selectedSpline.nodes.Count)
+                if (index == this.selectedSpline.nodes.Count && checkForMiddleNode)
                 {
                     if (!CheckForMiddleEdgeNode(currentNode, this.selectedSpline.nodes[this.selectedSpline.nodes.Count - 1]))
                     {
@@ -442,6 +443,8 @@ namespace MapEditor
                             return;
                         }
                     }
+                    else
+                        index = this.selectedSpline.nodes.Count; // the middle node was appended first
                 }
             }
 

@@ -136,12 +136,17 @@ namespace MapEditor
         {
             GameStateMachine.Instance.StartLoading(false, null, "Saving");
 
-            byte[] data = await SaveManager.Instance.LoadMapEdit(path);
-            // LoadMap runs on the data read from the file before loading ends and the state
-            // changes to free look.
-            this.mapEditor.LoadMap(data);
-
-            GameStateMachine.Instance.StopLoading();
+            try
+            {
+                byte[] data = await SaveManager.Instance.LoadMapEdit(path);
+                // LoadMap runs on the data read from the file before loading ends and the state
+                // changes to free look; a file that fails to read or parse still ends loading.
+                this.mapEditor.LoadMap(data);
+            }
+            finally
+            {
+                GameStateMachine.Instance.StopLoading();
+            }
             mapEditor.ChangeState(mapEditor.FreeLookState);
             NotificationManager.Instance.ShowNotification("Loading finished", 2f,true,NotificationManager.NotificationType.Normal,(TextAlignmentOptions)514,0.0f);
         }

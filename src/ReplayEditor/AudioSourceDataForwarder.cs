@@ -21,7 +21,8 @@ namespace ReplayEditor
         private void OnAudioFilterRead(float[] data, int channels)
         {
             // The receiver is checked on every buffer, so it can be attached or cleared at any
-            // time.
+            // time; it is read once, so clearing it between the check and the call is safe.
+            var receiver = this.receiver;
             if (receiver != null)
             {
                 receiver(data, channels, id);

@@ -51,17 +51,19 @@ namespace SmoothKeyframeCurves
         /// </summary>
         public void InsertKey(Camera cam, float t)
         {
+            Quaternion rot = Continuous(cam.transform.rotation, t);
             _posX.AddKey(t, cam.transform.position.x);
             _posY.AddKey(t, cam.transform.position.y);
             _posZ.AddKey(t, cam.transform.position.z);
-            _rotX.AddKey(t, cam.transform.rotation.x);
-            _rotY.AddKey(t, cam.transform.rotation.y);
-            _rotZ.AddKey(t, cam.transform.rotation.z);
-            _rotW.AddKey(t, cam.transform.rotation.w);
+            _rotX.AddKey(t, rot.x);
+            _rotY.AddKey(t, rot.y);
+            _rotZ.AddKey(t, rot.z);
+            _rotW.AddKey(t, rot.w);
             _fov.AddKey(t, cam.fieldOfView);
         }
         public void InsertKey(Vector3 pos, Quaternion rot, float fov, float t)
         {
+            rot = Continuous(rot, t);
             _posX.AddKey(t, pos.x);
             _posY.AddKey(t, pos.y);
             _posZ.AddKey(t, pos.z);
@@ -70,6 +72,15 @@ namespace SmoothKeyframeCurves
             _rotZ.AddKey(t, rot.z);
             _rotW.AddKey(t, rot.w);
             _fov.AddKey(t, fov);
+        }
+
+        /// <summary>
+        /// q and -q are the same rotation: the key takes the sign nearer the curve at t, so that
+        /// neighbouring keys never interpolate through a near-zero quaternion.
+        /// </summary>
+        private Quaternion Continuous(Quaternion rot, float t)
+        {
+            return Quaternion.Dot(rot, Evaluate(t).rotation) < 0f ? new Quaternion(-rot.x, -rot.y, -rot.z, -rot.w) : rot;
         }
 
         /// <summary>
@@ -90,14 +101,14 @@ namespace SmoothKeyframeCurves
 
         /// <summary>
         /// Each channel is sampled on its own at t, and the four rotation components are then
-        /// rebuilt into one quaternion.
+        /// rebuilt into one unit quaternion.
         /// </summary>
         public CameraCurveResult Evaluate(float t)
         {
             return new CameraCurveResult()
             {
                 position = new Vector3(_posX.Evaluate(t), _posY.Evaluate(t), _posZ.Evaluate(t)),
-                rotation = new Quaternion(_rotX.Evaluate(t), _rotY.Evaluate(t), _rotZ.Evaluate(t), _rotW.Evaluate(t)),
+                rotation = new Quaternion(_rotX.Evaluate(t), _rotY.Evaluate(t), _rotZ.Evaluate(t), _rotW.Evaluate(t)).normalized,
                 fov = _fov.Evaluate(t),
             };
         }

@@ -168,6 +168,11 @@ namespace Game.Tests
             Frames();
             Assert.Equal(loadMenu, editor.CurrentState);
             Assert.False(GameStateMachine.Instance.IsLoading);
+            File.WriteAllText(Path.Combine(folder, "MapEdit_bb2_Rail.json"), "{");
+            list.UpdateList(new IndexPath(new[] { 0 }));
+            Submit(list.Items[0]);
+            Until(() => !GameStateMachine.Instance.IsLoading);
+            Assert.Equal(loadMenu, editor.CurrentState);
 
             list.UpdateList(new IndexPath(new[] { 2 }));
             Submit(list.Items[0]);
@@ -226,6 +231,19 @@ namespace Game.Tests
             Tap(Action.A);
             Assert.Equal(3, Spline.nodes.Count);
             Near(new Vector3(0f, 0.5f, -0.5f), Spline.nodes[1].center);
+
+            // A second ledge turns 25 degrees at the box's end; A on it adds the corner's middle node first.
+            Quaternion turn = Quaternion.Euler(0f, -25f, 0f);
+            Vector3 corner = new Vector3(-2f, 0.5f, -0.5f), end = corner + turn * new Vector3(-0.08f, 0f, 0.02f);
+            var ledge = Add<BoxCollider>("Ledge");
+            ledge.size = new Vector3(2f, 1f, 1f);
+            ledge.transform.SetPositionAndRotation(corner + turn * new Vector3(-0.98f, -0.5f, 0.5f), turn);
+            tool.width = 0.3f;
+            tool.virtualCamera.transform.SetPositionAndRotation(end + Vector3.up, Quaternion.LookRotation(Vector3.down, Vector3.forward));
+            Nudge();
+            Tap(Action.A);
+            Assert.Equal(5, Spline.nodes.Count);
+            Near(corner + turn * new Vector3(-0.08f, 0f, 0f), Spline.nodes[4].center);
         }
 
         [Fact]

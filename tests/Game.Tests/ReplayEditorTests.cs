@@ -111,6 +111,12 @@ namespace Game.Tests
             Assert.Equal(70f, mix.fov, 3);
             Near(Quaternion.Lerp(a.rotation, b.rotation, 0.75f), mix.rotation);
             Assert.Equal(40f, CameraCurveResult.Combine(a, b, 2f, 0f).fov);
+            var flipped = new CameraAnimationCurve(new[]
+            {
+                Tuple.Create(Vector3.zero, Quaternion.identity, 40f, 0f),
+                Tuple.Create(Vector3.zero, new Quaternion(0f, -0.7071068f, 0f, -0.7071068f), 40f, 2f),
+            });
+            Near(Quaternion.Euler(0f, 45f, 0f), flipped.Evaluate(1f).rotation);
 
             var cam = Add<Camera>();
             mix.ApplyTo(cam.transform);
