@@ -32,6 +32,8 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 	}
 
 	private bool _hidden = false;
+
+	private Color LabelColor => currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
 	
 	#region Unity Methods
 
@@ -77,7 +79,7 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 			NotificationRenderer.alpha = FadeOutCurve.Evaluate(0f);
 			NotificationLabel.alignment = currentNotification.alignment;
 			NotificationLabel.SetText(currentNotification.message);
-			NotificationLabel.color = currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
+			NotificationLabel.color = LabelColor;
 
 			if(currentNotification.localize)
 			{
@@ -159,7 +161,7 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 			NotificationRenderer.alpha = FadeOutCurve.Evaluate(0f);
 			NotificationLabel.SetText(currentNotification.message);
 			NotificationLabel.alignment = currentNotification.alignment;
-			NotificationLabel.color = currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
+			NotificationLabel.color = LabelColor;
 			NotificationLocalizer.enabled = currentNotification.localize;
 			if (currentNotification.localize) NotificationLocalizer.SetTerm(currentNotification.message);
 			return;
@@ -179,7 +181,7 @@ public class NotificationManager : MonoBehaviourSingleton<NotificationManager>
 				NotificationRenderer.alpha = FadeOutCurve.Evaluate(0f);
 				NotificationLabel.alignment = currentNotification.alignment;
 				NotificationLabel.SetText(currentNotification.message);
-				NotificationLabel.color = currentNotification.type == NotificationType.Error ? ErrorColor : currentNotification.type == NotificationType.Warning ? WarningColor : NormalColor;
+				NotificationLabel.color = LabelColor;
 				NotificationLocalizer.enabled = currentNotification.localize;
 				if (currentNotification.localize) NotificationLocalizer.SetTerm(currentNotification.message);
 				
