@@ -59,7 +59,7 @@ public class MultiplayerGameModeMenu : MonoBehaviour, IListViewDataSource
 				Back();
 			}
 		}
-		if (RewiredInput.PrimaryPlayer.GetButtonDown(10))
+		if (RewiredInput.PrimaryPlayer.GetButtonDown(RewiredConsts.Action.Start))
 		{
 			StartGame();
 		}

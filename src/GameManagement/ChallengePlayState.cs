@@ -49,7 +49,7 @@ namespace GameManagement
 
 		public override void OnUpdate()
 		{
-			if (PlayerController.Instance.inputController.player.GetButtonDown(10))
+			if (PlayerController.Instance.inputController.player.GetButtonDown(RewiredConsts.Action.Start))
 			{
 				RequestTransitionTo(typeof(ChallengeSummaryState));
 			}

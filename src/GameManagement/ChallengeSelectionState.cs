@@ -48,7 +48,7 @@ namespace GameManagement
 
 		public override void OnUpdate()
 		{
-			if (PlayerController.Instance.inputController.player.GetButtonDown(10) )
+			if (PlayerController.Instance.inputController.player.GetButtonDown(RewiredConsts.Action.Start) )
 			{
 				RequestTransitionTo(typeof(PlayState));
             }

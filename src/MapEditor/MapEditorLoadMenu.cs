@@ -148,7 +148,7 @@ namespace MapEditor
                 GameStateMachine.Instance.StopLoading();
             }
             mapEditor.ChangeState(mapEditor.FreeLookState);
-            NotificationManager.Instance.ShowNotification("Loading finished", 2f,true,NotificationManager.NotificationType.Normal,(TextAlignmentOptions)514,0.0f);
+            NotificationManager.Instance.ShowNotification("Loading finished", 2f,true,NotificationManager.NotificationType.Normal,TextAlignmentOptions.Center,0.0f);
         }
 
         private class LevelEditContainer
