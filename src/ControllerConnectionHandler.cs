@@ -6,10 +6,10 @@ using UnityEngine;
 public class ControllerConnectionHandler : MonoBehaviour
 {
   private const float m_ControllerConnectCooldown = 1f;
-  private float m_curControlllerConnectCooldown;
+  private float m_curControllerConnectCooldown;
   private float m_timeSinceJoystickCheck;
   /// <summary>
-  /// Interval is zero: the check at 512 runs on any frame with positive delta time.
+  /// Interval is zero: the joystick check in Update runs on any frame with positive delta time.
   /// </summary>
   private const float m_timeCheckJoystickStateInterval = 0f;
   private float m_switchCheckTimer;
@@ -27,7 +27,7 @@ public class ControllerConnectionHandler : MonoBehaviour
   private Joystick m_ActiveJoystick;
   public GameObject m_ShowDisconnectScreen;
 
-  private bool m_isLookingFroControllerFromApplet = false;
+  private bool m_isLookingForControllerFromApplet = false;
   private Coroutine m_enableInputRoutine;
 
   private void SetDisconnectScreenActive(bool a_State)
@@ -73,9 +73,9 @@ public class ControllerConnectionHandler : MonoBehaviour
       m_curReconnectCooldown -= Time.unscaledDeltaTime;
     }
 
-    if (m_curControlllerConnectCooldown > 0f)
+    if (m_curControllerConnectCooldown > 0f)
     {
-      m_curControlllerConnectCooldown -= Time.unscaledDeltaTime;
+      m_curControllerConnectCooldown -= Time.unscaledDeltaTime;
     }
 
     if (!m_hasInit)
@@ -126,7 +126,7 @@ public class ControllerConnectionHandler : MonoBehaviour
     else if (ShouldTrackJoysticksFromPlayer && m_curReconnectCooldown <= 0f)
     {
       m_timeSinceJoystickCheck += Time.unscaledDeltaTime;
-      if (m_timeSinceJoystickCheck > 0f)
+      if (m_timeSinceJoystickCheck > m_timeCheckJoystickStateInterval)
       {
         m_timeSinceJoystickCheck = 0f;
         bool l_left = false;
@@ -166,7 +166,7 @@ public class ControllerConnectionHandler : MonoBehaviour
       inputModule.ActivateModule();
     }
 
-    m_curControlllerConnectCooldown = m_ControllerConnectCooldown;
+    m_curControllerConnectCooldown = m_ControllerConnectCooldown;
   }
 
   private void SetConnectedUIState(bool a_connectionState)
