@@ -16,7 +16,7 @@ public class DecryptAssetBundle : MonoBehaviour
 		folderPath += "/SkaterXL/Maps";
 		asset = AssetBundle.LoadFromFile(Path.Combine(folderPath, targetAsset));
 		// A missing or unreadable bundle leaves the current scene as it is.
-		if (!(asset == null))
+		if (asset != null)
 		{
 			LoadAsset(asset);
 		}

@@ -27,7 +27,7 @@ public class MaterialController : MonoBehaviour
 			{
 				// Writes back only when the slot really changes, because assigning sharedMaterials
 				// replaces the renderer's whole array.
-				if (!(renderer.sharedMaterials[materialIndex] == value))
+				if (renderer.sharedMaterials[materialIndex] != value)
 				{
 					// sharedMaterials returns an array copy, so the edited copy must be assigned
 					// back for the change to take effect.

@@ -120,8 +120,7 @@ public class MultiplayerGameModeMenu : MonoBehaviour, IListViewDataSource
 	{
 		// Old items go before new ones are made; the array is emptied so that the empty-settings
 		// return leaves no destroyed items in it.
-		GameModeSettingsItem[] array = settingItems;
-		foreach (GameModeSettingsItem gameModeSettingsItem in array)
+		foreach (GameModeSettingsItem gameModeSettingsItem in settingItems)
 		{
 			UnityEngine.Object.Destroy(gameModeSettingsItem.gameObject);
 		}
@@ -196,8 +195,7 @@ public class MultiplayerGameModeMenu : MonoBehaviour, IListViewDataSource
 
 	private void UpdateHeaderView()
 	{
-		MVCListHeaderView headerView = gameModeListView.HeaderView;
-		UpdateHeaderView(headerView);
+		UpdateHeaderView(gameModeListView.HeaderView);
 	}
 
 	private void UpdateHeaderView(MVCListHeaderView headerView)

@@ -385,8 +385,7 @@ public class NetworkPlayerSyncer : MonoBehaviourPunCallbacks, IPunRPCReceiver
         switch (currentStateEnum)
         {
             case NetworkPlayerStateEnum.Replay:
-                var state = await MultiplayerManager.Instance.playerReplayReference.RecordStateWithCamera();
-                return state;
+                return await MultiplayerManager.Instance.playerReplayReference.RecordStateWithCamera();
             default:
                 var forceState = MultiplayerManager.Instance.playerGameplayReference.lastState;
                 // Uses the cached gameplay state when present and only records a fresh one

@@ -25,8 +25,7 @@ public static class NetworkPlayerUtlity
         // itself.
         speectateChain = new List<IPlayer>();
 
-        IPlayer finalPlayer = targetPlayer;
-        camPlayer = finalPlayer;
-        viewedPlayer = finalPlayer;
+        camPlayer = targetPlayer;
+        viewedPlayer = targetPlayer;
     }
 }

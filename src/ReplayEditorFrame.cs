@@ -16,7 +16,7 @@ public class ReplayEditorFrame
     /// <summary>
     /// Type code for registering this class with Photon custom serialization.
     /// </summary>
-    public static byte byteCode { get { return (byte) 45; } }
+    public static byte byteCode { get { return 45; } }
 
     public ReplayEditorFrame(CameraState cameraState)
     {

@@ -31,11 +31,11 @@ public class SkaterXLAchievementsManager : MonoBehaviour
 		/// <summary>
 		/// 3600 units, fed in whole seconds of manual by ManualedForDuration.
 		/// </summary>
-		public static readonly AchievementData TotalManualDuration = GetAchievement(3, "Who needs 4 wheels", "", "", (int)(60 * 60), "", "", "");
+		public static readonly AchievementData TotalManualDuration = GetAchievement(3, "Who needs 4 wheels", "", "", 60 * 60, "", "", "");
 		public static readonly AchievementData GrindDistance = GetAchievement(4, "Ungrindable", "", "", 1, "", "", "");
 		public static readonly AchievementData ManualDistance = GetAchievement(5, "Ultimate Balance", "", "", 1, "", "", "");
 		public static readonly AchievementData PowerSlideDistance = GetAchievement(6, "Flatspots of hell", "", "", 1, "", "", "");
-		public static readonly AchievementData TotalTravelDistance = GetAchievement(7, "Around the world", "", "", (int)(40075017), "", "", "");
+		public static readonly AchievementData TotalTravelDistance = GetAchievement(7, "Around the world", "", "", 40075017, "", "", "");
 		public static readonly AchievementData AirHeight = GetAchievement(8, "Pro Skater XL", "", "", 1, "", "", "");
 		public static readonly AchievementData DropHeight = GetAchievement(9, "Dropping Jaws", "", "", 1, "", "", "");
 		public static readonly AchievementData AirDistance = GetAchievement(10, "NOT SCIENTIFICALLY POSSIBLE", "", "", 1, "", "", "");
@@ -423,8 +423,6 @@ public class SkaterXLAchievementsManager : MonoBehaviour
 	
 	private void UnlockAchievement(AchievementData achievement)
 	{
-		int completedValue = achievement.m_Total;
-		
 		// Adds 1. It completes the achievement only when its total is 1.
 		UpdateAchievement(achievement, 1);
 	}
