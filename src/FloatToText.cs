@@ -60,14 +60,14 @@ public class FloatToText : MonoBehaviour
 		{
 			// e.g. 1.6 selects Strings[2]; an out-of-range index sends unformatted error text and
 			// stops.
-			int num = Mathf.RoundToInt(value);
-			if (Strings.Length <= num || num < 0)
+			int index = Mathf.RoundToInt(value);
+			if (Strings.Length <= index || index < 0)
 			{
-				Debug.LogError("index: " + num + " out of range");
+				Debug.LogError("index: " + index + " out of range");
 				onValueChanged?.Invoke("Error out of range");
 				return;
 			}
-			arg = string.Format(format, Strings[num]);
+			arg = string.Format(format, Strings[index]);
 			break;
 		}
 		case ConversionType.Int:

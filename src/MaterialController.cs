@@ -172,24 +172,24 @@ public class MaterialController : MonoBehaviour
 		didChangeMaterial = false;
 		// Each distinct replaced material is collected once so no material is destroyed twice when
 		// several targets shared it.
-		List<Material> list = new List<Material>();
+		List<Material> replacedMaterials = new List<Material>();
 		foreach (TargetMaterialConfig target in targets)
 		{
-			if (!list.Contains(target.sharedMaterial))
+			if (!replacedMaterials.Contains(target.sharedMaterial))
 			{
-				list.Add(target.sharedMaterial);
+				replacedMaterials.Add(target.sharedMaterial);
 			}
 			// Restoring before destroying keeps renderers from pointing at a destroyed material in
 			// between.
 			target.sharedMaterial = originalMaterial;
 		}
-		while (list.Count > 0)
+		while (replacedMaterials.Count > 0)
 		{
-			if (list[0] != null)
+			if (replacedMaterials[0] != null)
 			{
-				UnityEngine.Object.Destroy(list[0]);
+				UnityEngine.Object.Destroy(replacedMaterials[0]);
 			}
-			list.RemoveAt(0);
+			replacedMaterials.RemoveAt(0);
 		}
 	}
 
@@ -215,18 +215,18 @@ public class MaterialController : MonoBehaviour
 		{
 			return;
 		}
-		List<AlphaMask> list = new List<AlphaMask>();
-		foreach (GearAlphaMaskConfig item in maskConfigs)
+		List<AlphaMask> masks = new List<AlphaMask>();
+		foreach (GearAlphaMaskConfig maskConfig in maskConfigs)
 		{
-			if (alphaMasks.FirstOrDefault((AlphaMaskTextureInfo m) => m.type == item.MaskLocation) is AlphaMaskTextureInfo { texture: var texture })
+			if (alphaMasks.FirstOrDefault((AlphaMaskTextureInfo m) => m.type == maskConfig.MaskLocation) is AlphaMaskTextureInfo { texture: var texture })
 			{
 				// Threshold is cast to byte, so values outside 0-255 wrap.
-				list.Add(new AlphaMask(texture, (byte)item.Threshold));
+				masks.Add(new AlphaMask(texture, (byte)maskConfig.Threshold));
 			}
 		}
-		if (list.Count > 0)
+		if (masks.Count > 0)
 		{
-			currentAlphaMask = CreateAlphaMaskTexture(list);
+			currentAlphaMask = CreateAlphaMaskTexture(masks);
 		}
 		// Runs even when the mask is null, which clears the alpha-cut texture; materials that lack
 		// the property are skipped.
@@ -252,33 +252,33 @@ public class MaterialController : MonoBehaviour
 		{
 			return null;
 		}
-		Color[] array = new Color[height * width];
-		bool flag = true;
+		Color[] maskColors = new Color[height * width];
+		bool firstMask = true;
 		Color white = Color.white;
 		Color black = Color.black;
 		foreach (AlphaMask mask in masks)
 		{
 			Color32[] pixels = mask.texture.GetPixels32();
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < maskColors.Length; i++)
 			{
 				// The first mask sets each pixel white or black; later masks can only turn pixels
 				// black, so the result is their intersection. For example, with red 100 and
 				// threshold 100, the first mask gives black (not >) but a later one leaves the
 				// pixel unchanged (not <).
-				if (flag)
+				if (firstMask)
 				{
-					array[i] = (pixels[i].r > mask.threshold) ? white : black;
+					maskColors[i] = (pixels[i].r > mask.threshold) ? white : black;
 				}
 				else if (pixels[i].r < mask.threshold)
 				{
-					array[i] = black;
+					maskColors[i] = black;
 				}
 			}
-			flag = false;
+			firstMask = false;
 		}
 		Texture2D texture2D = new Texture2D(width, height);
 		texture2D.name = base.transform.root.name + "_Alpha Mask";
-		texture2D.SetPixels(array);
+		texture2D.SetPixels(maskColors);
 		texture2D.Apply();
 		return texture2D;
 	}

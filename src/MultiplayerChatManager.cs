@@ -207,30 +207,30 @@ public class MultiplayerChatManager : MonoBehaviourPunCallbacks, IListViewDataSo
             return;
         }
         // Set i covers message ids 4i to 4i+3. For example, set 2 with Left gives 8 + 2 = 10.
-        ushort o = (ushort)(currentSet * 4);
+        ushort id = (ushort)(currentSet * 4);
         switch (dir)
         {
             case (DpadDirection.Up):
-                o += 0;
+                id += 0;
                 break;
 
             case (DpadDirection.Down):
-                o += 1;
+                id += 1;
                 break;
 
             case (DpadDirection.Left):
-                o += 2;
+                id += 2;
                 break;
 
             case (DpadDirection.Right):
-                o += 3;
+                id += 3;
                 break;
 
             default:
                 return;
         }
 
-        SendMessage(o);
+        SendMessage(id);
         CloseChatWheel();
     }
 
@@ -610,13 +610,13 @@ public class MultiplayerChatManager : MonoBehaviourPunCallbacks, IListViewDataSo
                 b.MoveUiElements(true);
             }
         }
-        int i1 = 0;
+        int sortingOrder = 0;
         foreach (ChatSpeechBubble b in chatBubbles
             .Where(b => b.Visible)
             .OrderBy(b => b.viewPortZ - (Time.unscaledTime - b.endTime) * timeSortingFactor))
         {
-            b.canvas.sortingOrder = i1;
-            i1++;
+            b.canvas.sortingOrder = sortingOrder;
+            sortingOrder++;
         }
     }
 

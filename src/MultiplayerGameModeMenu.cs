@@ -133,9 +133,9 @@ public class MultiplayerGameModeMenu : MonoBehaviour, IListViewDataSource
 		}
 		settingItems = showedSettings.fields.Select((GameMode.Settings.SettingFieldBase f) =>
 		{
-			GameModeSettingsItem gameModeSettingsItem2 = UnityEngine.Object.Instantiate(settingsItemPrefab.gameObject, settingFieldsArea.transform).GetComponent<GameModeSettingsItem>();
-			gameModeSettingsItem2.SetSettingField(f);
-			return gameModeSettingsItem2;
+			GameModeSettingsItem settingsItem = UnityEngine.Object.Instantiate(settingsItemPrefab.gameObject, settingFieldsArea.transform).GetComponent<GameModeSettingsItem>();
+			settingsItem.SetSettingField(f);
+			return settingsItem;
 		}).ToArray();
 		// The selection is committed only after the items exist, so a mode with no settings leaves
 		// selectedGameMode unchanged.

@@ -371,13 +371,13 @@ public class NetworkPlayerSyncer : MonoBehaviourPunCallbacks, IPunRPCReceiver
 
         livePlayback.visible = true;
         livePlayback.UpdateRendererVisibility();
-        UpdateVisiblity();
+        UpdateVisibility();
     }
 
     public void StopPosing()
     {
         posing = false;
-        UpdateVisiblity();
+        UpdateVisibility();
     }
 
     public async Task<PlayerTransformStateHalf> getTransformState()
@@ -489,10 +489,10 @@ public class NetworkPlayerSyncer : MonoBehaviourPunCallbacks, IPunRPCReceiver
     public void SetHidden(bool hidden)
     {
         this.hidden = hidden;
-        UpdateVisiblity();
+        UpdateVisibility();
     }
 
-    void UpdateVisiblity()
+    void UpdateVisibility()
     {
         // Posing overrides both showPlayer and hidden.
         SkaterObject.SetActive(posing || (showPlayer && !hidden));
@@ -502,13 +502,13 @@ public class NetworkPlayerSyncer : MonoBehaviourPunCallbacks, IPunRPCReceiver
     public void SetPlayerVisibility(bool visible)
     {
         showPlayer = visible;
-        UpdateVisiblity();
+        UpdateVisibility();
     }
 
     public void SetPinVisibility(bool visible)
     {
         showPin = visible;
-        UpdateVisiblity();
+        UpdateVisibility();
     }
 
     public void ApplyTransformState(PlayerTransformStateHalf state, int LOD = 0)

@@ -7,8 +7,8 @@ public static class NetworkPlayerUtlity
 {
     public static void GetViewedAndCamPlayer(IPlayer thisPlayer, IPlayer targetPlayer, out IPlayer viewedPlayer, out IPlayer camPlayer)
     {
-        List<IPlayer> speectateChain;
-        GetViewedAndCamPlayer(thisPlayer, targetPlayer, out viewedPlayer, out camPlayer, out speectateChain);
+        List<IPlayer> spectateChain;
+        GetViewedAndCamPlayer(thisPlayer, targetPlayer, out viewedPlayer, out camPlayer, out spectateChain);
     }
     
     /// <summary>
@@ -19,11 +19,11 @@ public static class NetworkPlayerUtlity
     /// <param name="targetPlayer">The player that thisPlayer is spectating or null if replay</param>
     /// <param name="viewedPlayer">The player who's model and statistics shall be used as of now inclusive own character</param>
     /// <param name="camPlayer">The player who's camera shall be used as of now inclusive own camera</param>
-    public static void GetViewedAndCamPlayer(IPlayer thisPlayer, IPlayer targetPlayer, out IPlayer viewedPlayer, out IPlayer camPlayer, out List<IPlayer> speectateChain)
+    public static void GetViewedAndCamPlayer(IPlayer thisPlayer, IPlayer targetPlayer, out IPlayer viewedPlayer, out IPlayer camPlayer, out List<IPlayer> spectateChain)
     {
         // Always returns an empty chain, and both viewed and camera player are targetPlayer
         // itself.
-        speectateChain = new List<IPlayer>();
+        spectateChain = new List<IPlayer>();
 
         camPlayer = targetPlayer;
         viewedPlayer = targetPlayer;

@@ -170,15 +170,15 @@ namespace GameManagement
             {
                 // Each listener is invoked separately so one that throws does not stop the rest
                 // from running.
-                foreach (var prevListener in OnInitialized.GetInvocationList())
+                foreach (var listener in OnInitialized.GetInvocationList())
                 {
                     try
                     {
-                        prevListener?.DynamicInvoke(Array.Empty<System.Object>());
+                        listener?.DynamicInvoke(Array.Empty<System.Object>());
                     }
                     catch (Exception e)
                     {
-                        Debug.LogError($"Error invoking OnInitialized event. Target Class: {prevListener?.Target?.GetType()?.Name ?? "null"}, Error: {e}");
+                        Debug.LogError($"Error invoking OnInitialized event. Target Class: {listener?.Target?.GetType()?.Name ?? "null"}, Error: {e}");
                     }
 
                 }
